@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class BattleAnswerColor : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class EnterVerifyMsg {
+    public string uid;
+    public string phoone;
+    public string password;
+    public string verify;
+}

@@ -1,0 +1,40 @@
+using UnityEngine;
+
+/// <summary>
+/// 验证码获取验证码
+/// </summary>
+public class GetPassword : MonoBehaviour {
+
+    public string enter;                
+    private UIInput cellphone;
+
+    private void Awake()
+    {
+        cellphone = transform.Find("CellphoneInput").GetComponent<UIInput>();
+    }
+    private void OnEnable()
+    {
+        string result = Detection.CellphoneDetction(enter);
+        if (result == null)
+        {
+            cellphone.value = enter;
+        }
+    }
+
+    private void OnDisable()
+    {
+
+    }
+    private void OnSendrClick()
+    {
+        string phoneNumber = Detection.CellphoneDetction(cellphone.value);        
+        if (phoneNumber != null)
+        {
+            //检测手机号输入是否有误
+            SendMessageUpwards("Message", phoneNumber);
+            return;
+        }
+
+        SendMessageUpwards("GetPasswordNet", cellphone.value);
+    }
+}

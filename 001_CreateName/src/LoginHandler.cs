@@ -1,0 +1,80 @@
+using GameProtocol.dto;
+using NetFrame.auto;
+using System;
+using UnityEngine;
+
+public class LoginHandler : IHandler
+{
+    public void MessageReceive(SocketModel model)
+    {
+        int commonde = model.command;
+        switch (commonde)
+        {
+            //游客登录
+            case LoginProtocol.GUEST_LOGIN_SRES ://签到 接受消息
+                Debug.Log("----------LOGIN_GUEST_SRES recv msg --------");
+                AccountInfoDTO infoguest = model.message as AccountInfoDTO;
+                if (infoguest.login_status == GameProtocol.OpCode.LOGIN_CODE_SRES.OK)
+                {
+                    EventDispatcher.Instance().DispatchEvent("Userloging", model.message);
+                }
+                else if ((int)infoguest.login_status == -1)
+                {
+                    PhotonConnect.GetInstance.MessageSend(0, 0, 4, CreateName.NameData.CreateUserName());
+                }
+                else if ((int)infoguest.login_status == -2)
+                {
+                    LoginMgr._instance.Message("账号已经登录在线");
+                }
+                else
+                {
+                    LoginMgr._instance.Message("服务器开小差中，请稍后再试！");
+                }
+                break;
+
+            case LoginProtocol.LOGIN_SRES:
+                {
+                    Debug.Log("----------login recv msg --------");
+                    AccountInfoDTO info = model.message as AccountInfoDTO;
+                    switch (info.login_status)
+                    {
+                        case GameProtocol.OpCode.LOGIN_CODE_SRES.LOGIN_ERROR_PARAM:
+                              LoginMgr._instance.Message("传入的参数为空");
+                              break;
+                        case GameProtocol.OpCode.LOGIN_CODE_SRES.LOGIN_ERROR_PWD:
+                              LoginMgr._instance.Message("密码有误");
+                            break;
+                        case GameProtocol.OpCode.LOGIN_CODE_SRES.LOGIN_ERROR_ACCOUNT_ALREADY_ONLINE :
+                              LoginMgr._instance.Message("账号已经登录在线");
+                              break;
+                        case GameProtocol.OpCode.LOGIN_CODE_SRES.LOGIN_ERROR_NO_EXIST:
+                              LoginMgr._instance.Message("账户不存在！");
+                              break;
+                        case GameProtocol.OpCode.LOGIN_CODE_SRES.OK:
+                              GlobalConst.account = info;
+                              EventDispatcher.Instance().DispatchEvent("Userloging", model.message);
+                              break;
+                    }
+                }
+                break;
+            case LoginProtocol.TOURIST_LOGIN_SRES:         //Eyes Sightseer register  信使 接受消息
+                {
+                    Debug.Log("----------recv msg --------" + model.message);
+                    AccountInfoDTO accountInfoDTO = model.message as AccountInfoDTO;
+                    if (String.IsNullOrEmpty(accountInfoDTO.uid))
+                    {
+                        Debug.Log("----------req is wrong --------");
+                    }
+                    else
+                    {
+                        EventDispatcher.Instance().DispatchEvent("Userloging", accountInfoDTO);
+                        EventDispatcher.Instance().DispatchEvent("Sightseer", accountInfoDTO);
+                        Debug.Log(accountInfoDTO.uid);
+                    }
+                }
+                break;
+            default:
+                break;
+        }
+    }
+}
