@@ -1,3 +1,4 @@
+using GameProtocol;
 using GameProtocol.dto;
 using NetFrame.auto;
 using UnityEngine;
@@ -61,18 +62,18 @@ public class FightHandler : IHandler
                 break;
 
             //本局对战结束后重新开始游戏时， 对方退出了
-            case FightProtocol.QUITROOM_SRES:
+            case FightProtocol.GAMEOVER_QUITROOM_SRES:
                 Debug.Log("QUITROOM_SRES:" + model.command);
                 EventDispatcher.Instance().DispatchEvent("OpponentQuitRoom", model.message);
                 break;
 
-            case FightProtocol.RECEIVE_BATTLE_PLAYERinfo:
+            case FightProtocol.OPPONENT_INFO_SRES:
                 PlayerInfoDTO pifdto = model.message as PlayerInfoDTO;
                 GlobalConst.buttlePlayerinfo = pifdto;
                 break;
 
             //对战中 对方退出了
-            case FightProtocol.OPPONENT_GAMING_NORMALQUIT_BRO:
+            case FightProtocol.NORMAL_GAMING_QUITROOM_SRES:
                 EventDispatcher.Instance().DispatchEvent("OpponentGameingQuit", model.message);
                 break;
 

@@ -1,3 +1,4 @@
+using GameProtocol;
 using NetFrame.auto;
 using UnityEngine;
 
@@ -43,7 +44,7 @@ public class FightLordHandler : IHandler
                 break;
 
             //退出对战中的房间 新的对战开始后 对方退出了
-            case FightLordProtocol.QUITROOM_SRES:
+            case FightLordProtocol.GAMEOVER_QUITROOM_SRES:
                 Debug.Log("QUITROOM_SRES:" + model.command);
                 break;
             //对战中 本地玩家退出了
@@ -52,7 +53,7 @@ public class FightLordHandler : IHandler
                 EventDispatcher.Instance().DispatchEvent("OpponentGameingQuit", model.message);
                 break;
             //对战中 对方退出了
-            case FightLordProtocol.OPPONENT_GAMING_NORMALQUIT_BRO:
+            case FightLordProtocol.NORMAL_GAMING_QUITROOM_SRES:
                   EventDispatcher.Instance().DispatchEvent("OpponentGameingQuit", model.message);
                 break;
             default:

@@ -1,3 +1,4 @@
+using GameProtocol;
 using NetFrame.auto;
 using UnityEngine;
 
@@ -13,46 +14,46 @@ public class FightRobotHandler : IHandler
         switch (model.command)
         {
             //游戏开始
-            case FightRobotProtocol.ROBOT_TEST_START_BRO:
+            case FightRobotProtocol.START_BRO:
                 Debug.Log("FightProtocol.START_BRO:" + model.command);
                 EventDispatcher.Instance().DispatchEvent("Subject", model.message);
                 break;
             //期待回答问题
-            case FightRobotProtocol.ROBOT_TEST_REQ_PROBLEM_BRO:
+            case FightRobotProtocol.REQ_PROBLEM_BRO:
                 Debug.Log("FightProtocol.REQ_PROBLEM_BRO:" + model.command);
                 EventDispatcher.Instance().DispatchEvent("Subject", model.message);
                 break;
             //广播对方分数
-            case FightRobotProtocol.ROBOT_TEST_FORWARD_OPPONENT_INFO_SRES:
+            case FightRobotProtocol.FORWARD_OPPONENT_INFO_SRES:
                 Debug.Log("FORWARD_OPPONENT_INFO_SRES:" + model.command);
                 EventDispatcher.Instance().DispatchEvent("ReceiveScore", model.message);
                 break;
             //结算
-            case FightRobotProtocol.ROBOT_TEST_SUBMIT_RATE_SRES:
+            case FightRobotProtocol.SUBMIT_RATE_SRES:
                 Debug.Log("SUBMIT_RATE_SRES:" + model.command);
                 EventDispatcher.Instance().DispatchEvent("Over", model.message);
                 break;
             //挑战
-            case FightRobotProtocol.ROBOT_TEST_REQPK_AGAIN_SRES:
+            case FightRobotProtocol.REQPK_AGAIN_SRES:
                 Debug.Log("REQPK_AGAIN_SRES:" + model.command);
                 EventDispatcher.Instance().DispatchEvent("ReqPKOpponent", model.message);
                 break;
             //挑战
-            case FightRobotProtocol.ROBOT_TEST_ACCEPT_PK_SRES:
+            case FightRobotProtocol.ACCEPT_PK_SRES:
                 Debug.Log("ACCEPT_PK_SRES:" + model.command);
                 EventDispatcher.Instance().DispatchEvent("AcceptPK", model.message);
                 break;
             //退出房间
-            case FightRobotProtocol.ROBOT_TEST_QUITROOM_SRES:
+            case FightRobotProtocol.GAMEOVER_QUITROOM_SRES:
                 Debug.Log("QUITROOM_SRES:" + model.command);
                 EventDispatcher.Instance().DispatchEvent("OpponentQuitRoom", model.message);
                 break;
             //退出对战中的房间
-            case FightRobotProtocol.ROBOT_TEST_NORMAL_GAMING_QUITROOM_OK_SRES:
+            case FightRobotProtocol.NORMAL_GAMING_QUITROOM_OK_SRES:
                 Menu._instance.ShowMessage("本地玩家已退出游戏！！！...");
                 EventDispatcher.Instance().DispatchEvent("OpponentGameingQuit", model.message);
                 break;
-            case FightRobotProtocol.ROBOT_TEST_OPPONENT_GAMING_NORMALQUIT_BRO:
+            case FightRobotProtocol.NORMAL_GAMING_QUITROOM_SRES:
                 EventDispatcher.Instance().DispatchEvent("OpponentGameingQuit", model.message);
                 break;
             default:

@@ -56,11 +56,11 @@ public class GamePattern : MonoBehaviour
         }
         else if (UICamera.selectedObject.gameObject == applyButton.gameObject)
         {
-            if (GameControl._instance.Gold < applyGold)
+            if (GlobalConst.goldTotal < applyGold)
             {
                 return;
             }
-            GameControl._instance.Gold -= applyGold;
+            GlobalConst.goldTotal -= applyGold;
         }
     }
 

@@ -6,7 +6,7 @@ using UnityEngine;
 public class HttpConnect : MonoBehaviour {
 	
 	public float progress;
-	public readonly string SERVERHTTP= "203.0.113.10:8080";
+	public readonly string SERVERHTTP= Environment.GetEnvironmentVariable("QUIZ_HTTP_SERVER") ?? "203.0.113.10:8080";
 	private GameObject m_CallBackTarget = null;
 	private string result = string.Empty;
     private static HttpConnect _instance = null;

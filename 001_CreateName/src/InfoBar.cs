@@ -1,4 +1,3 @@
-using Zenvalor.Protocol;
 using UnityEngine;
 using System;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Common.Photon;
 using GameProtocol;
 using GameProtocol.dto;
 using GameProtocol.dto.fight;
@@ -225,7 +224,7 @@ public class Level : MonoBehaviour {
                 beforeMatchDTO.scoreAddUpRate = GlobalConst.scoreRate;
                 beforeMatchDTO.winExpAddUpRate = GlobalConst.winExpUp;
                 beforeMatchDTO.loseExpAddUpRate = GlobalConst.loseExpUp;
-                beforeMatchDTO.expCardType = OpCode.BEFORE_GAME_SELECTED_PROP_TYPE.None;                
+                beforeMatchDTO.expCardType = GameProtocol.OpCode.BEFORE_GAME_SELECTED_PROP_TYPE.NOT_SELECT;                
                 PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.BEFORE_MATCH, (byte)(int)GlobalConst.school, (ushort)OpCode.GAME_BEFORE_MATCH, beforeMatchDTO);
                 keyDown = string.Empty;
                 return;

@@ -1,3 +1,4 @@
+using GameProtocol;
 public class LevelPropertyMsg
 {
     public SchoolType school;

@@ -1,3 +1,4 @@
+using GameProtocol;
 using GameProtocol.dto;
 using NetFrame.auto;
 using System;
@@ -11,10 +12,10 @@ public class LoginHandler : IHandler
         switch (commonde)
         {
             //游客登录
-            case LoginProtocol.GUEST_LOGIN_SRES ://签到 接受消息
+            case LoginProtocol.LOGIN_GUEST_SRES ://签到 接受消息
                 Debug.Log("----------LOGIN_GUEST_SRES recv msg --------");
                 AccountInfoDTO infoguest = model.message as AccountInfoDTO;
-                if (infoguest.login_status == GameProtocol.OpCode.LOGIN_CODE_SRES.OK)
+                if (infoguest.login_status == GameProtocol.OpCode.LOGIN_CODE_SRES.LOGIN_OK)
                 {
                     EventDispatcher.Instance().DispatchEvent("Userloging", model.message);
                 }
@@ -32,32 +33,32 @@ public class LoginHandler : IHandler
                 }
                 break;
 
-            case LoginProtocol.LOGIN_SRES:
+            case LoginProtocol.LOGIN_PHONE_SRES:
                 {
                     Debug.Log("----------login recv msg --------");
                     AccountInfoDTO info = model.message as AccountInfoDTO;
                     switch (info.login_status)
                     {
-                        case GameProtocol.OpCode.LOGIN_CODE_SRES.LOGIN_ERROR_PARAM:
+                        case GameProtocol.OpCode.LOGIN_CODE_SRES.PARAMETER_EMPTY:
                               LoginMgr._instance.Message("传入的参数为空");
                               break;
-                        case GameProtocol.OpCode.LOGIN_CODE_SRES.LOGIN_ERROR_PWD:
+                        case GameProtocol.OpCode.LOGIN_CODE_SRES.PWD_ERROR:
                               LoginMgr._instance.Message("密码有误");
                             break;
-                        case GameProtocol.OpCode.LOGIN_CODE_SRES.LOGIN_ERROR_ACCOUNT_ALREADY_ONLINE :
+                        case GameProtocol.OpCode.LOGIN_CODE_SRES.ACCOUNT_ONLINE_ING :
                               LoginMgr._instance.Message("账号已经登录在线");
                               break;
-                        case GameProtocol.OpCode.LOGIN_CODE_SRES.LOGIN_ERROR_NO_EXIST:
+                        case GameProtocol.OpCode.LOGIN_CODE_SRES.ACCOUNT_NOTEXIST:
                               LoginMgr._instance.Message("账户不存在！");
                               break;
-                        case GameProtocol.OpCode.LOGIN_CODE_SRES.OK:
+                        case GameProtocol.OpCode.LOGIN_CODE_SRES.LOGIN_OK:
                               GlobalConst.account = info;
                               EventDispatcher.Instance().DispatchEvent("Userloging", model.message);
                               break;
                     }
                 }
                 break;
-            case LoginProtocol.TOURIST_LOGIN_SRES:         //Eyes Sightseer register  信使 接受消息
+            case LoginProtocol.GUEST_REQUID_SRES:         //Eyes Sightseer register  信使 接受消息
                 {
                     Debug.Log("----------recv msg --------" + model.message);
                     AccountInfoDTO accountInfoDTO = model.message as AccountInfoDTO;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using LitJson;
 using System.Collections.Generic;
-using Protocol;
 
 public class PlayerInfo : MonoBehaviour {
 

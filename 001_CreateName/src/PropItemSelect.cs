@@ -213,28 +213,28 @@ public class PropItemSelect : MonoBehaviour
         switch (GlobalConst.proptype.exptype)
         {
             case GameProtocol.ExpType.Exp1_2:
-                propType = GameProtocol.OpCode.BEFORE_GAME_SELECTED_PROP_TYPE.XP_LOW_CARD;
+                propType = GameProtocol.OpCode.BEFORE_GAME_SELECTED_PROP_TYPE.EXP_12;
                 if (GlobalConst.PropItem.xpLowCard > 0)
                 {
                     GlobalConst.PropItem.xpLowCard--;
                 }
                 break;
             case GameProtocol.ExpType.Exp1_5:
-                propType = GameProtocol.OpCode.BEFORE_GAME_SELECTED_PROP_TYPE.XP_MID_CARD;
+                propType = GameProtocol.OpCode.BEFORE_GAME_SELECTED_PROP_TYPE.EXP_15;
                 if (GlobalConst.PropItem.xpMidCard > 0)
                 {
                     GlobalConst.PropItem.xpMidCard--;
                 }
                 break;
             case GameProtocol.ExpType.Exp2:
-                propType = GameProtocol.OpCode.BEFORE_GAME_SELECTED_PROP_TYPE.XP_HIGH_CARD;
+                propType = GameProtocol.OpCode.BEFORE_GAME_SELECTED_PROP_TYPE.EXP_20;
                 if (GlobalConst.PropItem.xpHighCard > 0)
                 {
                     GlobalConst.PropItem.xpHighCard--;
                 }
                 break;
             case GameProtocol.ExpType.Exp3:
-                propType = GameProtocol.OpCode.BEFORE_GAME_SELECTED_PROP_TYPE.XP_HIGHEST_CARD;
+                propType = GameProtocol.OpCode.BEFORE_GAME_SELECTED_PROP_TYPE.EXP_30;
                 if (GlobalConst.PropItem.xpHighestCard > 0)
                 {
                     GlobalConst.PropItem.xpHighestCard--;
@@ -242,7 +242,7 @@ public class PropItemSelect : MonoBehaviour
                 break;
             case GameProtocol.ExpType.NoCald:
             default:
-                propType = GameProtocol.OpCode.BEFORE_GAME_SELECTED_PROP_TYPE.NO_COURSE;
+                propType = GameProtocol.OpCode.BEFORE_GAME_SELECTED_PROP_TYPE.NOT_SELECT;
                 break;
         }
         if (GlobalConst.isPKAgain)//再次挑战

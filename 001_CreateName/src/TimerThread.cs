@@ -41,7 +41,7 @@ public class TimerThread
             if (backTime - uiShowSecondTime > GlobalConst.AllTime - 1)
 			{
                 PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.BATTLE_END, (byte)(int)GlobalConst.school, (ushort)OpCode.CALLBACK_QUESTION, null);
-                PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.PLAYER_LOG_OUT, 0, 0, null); 
+                PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.PLAYER_LOG_OUT, 0, LoginProtocol.QUITGAME_CREQ, null); 
 			}
 			uiShowSecondTime -= 1;
 		}

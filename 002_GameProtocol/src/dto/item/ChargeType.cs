@@ -1,0 +1,12 @@
+namespace GameProtocol.dto.item
+{
+    //充值类型
+    public enum ChargeType
+    {
+        FirstCharge,
+        LowCharge,
+        MiddleCharge,
+        HighCharge,
+        DiamondCharge
+    }
+}
