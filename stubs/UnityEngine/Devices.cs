@@ -24,7 +24,10 @@ namespace UnityEngine
         void Record(AudioClip played)
         {
             lastPlayed = played;
-            Console.WriteLine("[sound] " + (played == null ? "(none)" : played.name));
+            if (played != null)
+            {
+                Console.WriteLine("[sound] " + played.name);
+            }
         }
     }
 
