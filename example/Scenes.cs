@@ -182,6 +182,8 @@ namespace Example
                 button.AddComponent<UIButton>();
                 button.AddComponent<UIButton>();
             }
+            Child(battle, "BG/LeftSkill").AddComponent<ButtonType>();
+            Child(battle, "BG/RightSkill").AddComponent<ButtonType>();
             GameObject over = Child(battle, "OverAndWin", false);
             Child(over, "opponent", false);
             GameObject cancel = Child(over, "opponent/Cancel");
