@@ -124,6 +124,11 @@ namespace Example
                 return;
             }
             UICamera.selectedObject = go;
+            //复选框被点击时切换 (NGUI 的 UIToggle.OnClick)
+            foreach (UIToggle toggle in go.GetComponents<UIToggle>())
+            {
+                toggle.value = !toggle.value;
+            }
             UIButton button = go.GetComponent<UIButton>();
             UIButton.current = button;
             try

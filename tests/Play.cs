@@ -16,6 +16,7 @@ public sealed class Play : IDisposable
 {
     public readonly server::GameServer.Server Server;
     public readonly StringWriter ServerLog = new StringWriter();
+    readonly TextWriter serverLog;
     public readonly int SocketPort = FreePort();
     readonly string dataPath = Path.Combine(Path.GetTempPath(), "quizduel-" + Guid.NewGuid().ToString("N"));
 
@@ -25,7 +26,8 @@ public sealed class Play : IDisposable
         Environment.SetEnvironmentVariable("QUIZ_SOCKET_SERVER", "127.0.0.1:" + SocketPort);
         int httpPort = FreePort();
         Environment.SetEnvironmentVariable("QUIZ_HTTP_SERVER", "127.0.0.1:" + httpPort);
-        Server = new server::GameServer.Server(SocketPort, httpPort, TextWriter.Synchronized(ServerLog), robotWaitMillis);
+        serverLog = TextWriter.Synchronized(ServerLog);
+        Server = new server::GameServer.Server(SocketPort, httpPort, serverLog, robotWaitMillis);
         Server.Start();
         Commands.Start();
         Frames(3);
@@ -79,6 +81,15 @@ public sealed class Play : IDisposable
         {
             Commands.Step(0.05f);
             Thread.Sleep(1);
+        }
+    }
+
+    /// <summary>服务器日志至今的文字 (服务器线程正在写: 与写入用同一把锁)</summary>
+    public string ServerText()
+    {
+        lock (serverLog)
+        {
+            return ServerLog.ToString();
         }
     }
 

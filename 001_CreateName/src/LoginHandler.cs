@@ -54,6 +54,7 @@ public class LoginHandler : IHandler
                         case GameProtocol.OpCode.LOGIN_CODE_SRES.LOGIN_OK:
                               GlobalConst.account = info;
                               EventDispatcher.Instance().DispatchEvent("Userloging", model.message);
+                              EventDispatcher.Instance().DispatchEvent("Sightseer", model.message);
                               break;
                     }
                 }
