@@ -140,6 +140,12 @@ namespace Example
             Bound(info);
             Verify(info);
             Keyboard(info);
+            // 选头像的面板: 头像按钮 Head1..Head20, 图片名是头像号
+            GameObject heads = Child(info, "SelectHead", false);
+            for (int i = 1; i <= 20; i++)
+            {
+                Child(heads, "Scroll View/Head" + i).GetComponent<UISprite>().spriteName = i.ToString();
+            }
             info.AddComponent<PlayerInfo>();
 
             GameObject shop = Child(menu, "Shopping", false);
