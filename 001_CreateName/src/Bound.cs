@@ -156,6 +156,7 @@ public class Bound : MonoBehaviour {
             }
             else
             {
+                Verify.boundAndGet = false;
                 LoginMgr._instance.ShowLayer(LoginMgr.UIType.Verify, LoginMgr.UIType.Bound);
             }
         }
