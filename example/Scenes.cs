@@ -126,7 +126,11 @@ namespace Example
             Child(option, "Skill").AddComponent<AcquireSkill>();
             option.AddComponent<SelectOption>();
 
-            Child(menu, "SelectLevel", false).AddComponent<Level>().infoBar = Child(menu, "InfoBar");
+            // 关主出场的面板在屏幕下方, 关主像在左边 (Level 收起面板时放回这里)
+            GameObject level = Child(menu, "SelectLevel", false);
+            level.transform.Find("BossAction").localPosition = new Vector3(0, -900, 0);
+            level.transform.Find("School_Info/boss_Sprite").localPosition = new Vector3(-600, -135, 0);
+            level.AddComponent<Level>().infoBar = Child(menu, "InfoBar");
 
             Skill skill = Child(menu, "SkillUI", false).AddComponent<Skill>();
             for (int i = 0; i < 6; i++)
@@ -134,7 +138,14 @@ namespace Example
                 skill.skillItem[i] = Child(skill.gameObject, "Scroll View/Skill_" + (i + 1));
             }
 
-            Child(menu, "Prop", false).AddComponent<PropItemSelect>();
+            // 四种经验卡排成一行 (选中框按卡的位置放, 再按一次同一张取消选择)
+            GameObject prop = Child(menu, "Prop", false);
+            string[] cards = { "Item1_2", "Item1_5", "Item2", "Item3" };
+            for (int i = 0; i < cards.Length; i++)
+            {
+                Child(prop, cards[i]).transform.localPosition = new Vector3(-300 + 200 * i, 0, 0);
+            }
+            prop.AddComponent<PropItemSelect>();
 
             GameObject info = Child(menu, "PlayerInfo", false);
             Bound(info);
@@ -192,11 +203,30 @@ namespace Example
             cancel.AddComponent<UIButton>();
             GameObject achievement = Child(over, "Achievement", false);
             Child(achievement, "AwardLabel1");
+            Child(achievement, "goldParticle", false).AddComponent<ParticleEnd>();
+            Child(achievement, "diamondParticle", false).AddComponent<ParticleEnd>();
             achievement.AddComponent<Achievement>();
             over.AddComponent<OverAndWin>().achievement = achievement;
             Child(battle, "Opponent", false).AddComponent<Opponent>();
             Child(battle, "QuitRoom", false).AddComponent<QuitRoom>();
             battle.AddComponent<BattleInfo>();
+        }
+    }
+
+    /// <summary>
+    /// 成就的金币/钻石粒子动画: 场景里它放完时 (奖励在"继续"后 4 秒记上) 由动画事件调用成就的 DestroyAch,
+    /// 成就消失, 队列里的下一个成就随之出现
+    /// </summary>
+    public class ParticleEnd : MonoBehaviour
+    {
+        void OnEnable()
+        {
+            Invoke("End", 5f);
+        }
+
+        void End()
+        {
+            SendMessageUpwards("DestroyAch");
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using Example;
 using UnityEngine;
@@ -106,6 +107,14 @@ public sealed class Play : IDisposable
 
     public void Dispose()
     {
+        // 答题倒计时是 System.Timers 的计时器, 不随场景销毁: 像进程结束一样停下它, 免得它在下一个测试里改 BattleInfo.timeIn
+        GameObject battle = Commands.Resolve("UI Root/Menu/PlayerBattle");
+        object timer = battle == null ? null : typeof(BattleInfo).GetField("timerThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(battle.GetComponent<BattleInfo>());
+        if (timer != null)
+        {
+            ((TimerThread)timer).time.Stop();
+        }
+        BattleInfo.timeIn = false;
         NetIO.Instance.Quit();
         Server.Stop();
         Host.Reset();

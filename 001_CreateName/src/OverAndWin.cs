@@ -188,7 +188,6 @@ public class OverAndWin : MonoBehaviour {
 		gameObject.GetComponent<TweenAlpha>().PlayForward();
 
 		bgSprite.spriteName = "Success";
-		Info(recv);
 		isWin = true;
 
 		//胜利框显示
@@ -218,6 +217,7 @@ public class OverAndWin : MonoBehaviour {
 				achiev.awardLabel1.text = "+"+recv.awardDiamond4UnlockSchool;
 			}
 		}
+		Info(recv);
 	}
 
 	//玩家输了
