@@ -28,7 +28,7 @@ public class BattleJobTests
 
     static string Sprite(string path) => Play.Object(path).GetComponent<UISprite>().spriteName;
 
-    static string Message() => Play.Text("UI Root/Message/Label");
+    static string Message() => Play.Showing("UI Root/Message") ? Play.Text("UI Root/Message/Label") : null;
 
     static string Opponent() => Play.Text(Battle + "PlayerInfoTwo/Name");
 
@@ -84,7 +84,7 @@ public class BattleJobTests
         }
     }
 
-    /// <summary>玩家对战: 对手 (测试的第二个玩家) 先在学校 1 等着, 游戏选同一所学校, 以 card 开始</summary>
+    /// <summary>玩家对战: 对手先在学校 1 等着, 游戏选同一所学校, 以 card 开始</summary>
     static Peer ToDuel(Play play, string name = "对手", string card = null)
     {
         Peer peer = new Peer(play, name);

@@ -85,8 +85,8 @@ public class FightHandler : IHandler
             //对战中 对方退出了 本方获胜
             case FightProtocol.OPPONENT_RUN_WIN_SRES:
                 Debug.Log("OPPONENT_RUN_WIN_SRES:" + model.command);
-                Menu._instance.ShowMessage("对方已退出游戏！！！...");
                 EventDispatcher.Instance().DispatchEvent("Over", model.message);
+                Menu._instance.ShowMessage("对方已退出游戏！！！...");
                 BattleInfo.isQuitRoom = true;
                 break;
 
