@@ -14,16 +14,12 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool playOnAwake { get; set; }
 
-        /// <summary>最后播放的声音</summary>
-        public AudioClip lastPlayed { get; private set; }
-
         public void Play() => Record(clip);
 
         public void PlayOneShot(AudioClip clip) => Record(clip);
 
         void Record(AudioClip played)
         {
-            lastPlayed = played;
             if (played != null)
             {
                 Console.WriteLine("[sound] " + played.name);

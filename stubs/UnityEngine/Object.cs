@@ -245,30 +245,5 @@ namespace UnityEngine
                 t.gameObject.SendMessage(methodName, value);
             }
         }
-
-        /// <summary>
-        /// 按路径 ("UI Root/Menu/SelectOption") 找激活的物体, 找不到返回 null
-        /// </summary>
-        public static GameObject Find(string path)
-        {
-            string[] parts = path.Trim('/').Split('/');
-            foreach (GameObject root in Host.roots.ToArray())
-            {
-                if (root.name != parts[0] || !root.activeInHierarchy)
-                {
-                    continue;
-                }
-                Transform t = root.transform;
-                for (int i = 1; i < parts.Length && t != null; i++)
-                {
-                    t = t.children.Find(c => c.name == parts[i] && c.gameObject.activeSelf);
-                }
-                if (t != null)
-                {
-                    return t.gameObject;
-                }
-            }
-            return null;
-        }
     }
 }
