@@ -4,12 +4,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Net.Http;
 using GameProtocol;
-using GameProtocol.dto;
 using GameProtocol.dto.fight;
 using static GameProtocol.FightProtocol;
-using NetFrame.auto;
 using UnityEngine;
 using Xunit;
 
@@ -76,11 +73,9 @@ public class BattleJobTests
     /// <summary>另一个客户端经 HTTP 训练技能 0..count-1 (每个 200 金币), 花掉玩家的金币</summary>
     static void SpendGold(int count)
     {
-        using HttpClient http = new HttpClient();
         for (int i = 0; i < 2 * count; i++)
         {
-            Dictionary<string, string> form = new Dictionary<string, string> { ["action"] = (i / 2).ToString(), ["reqType"] = (1 + i % 2).ToString(), ["uid"] = GlobalConst.account.uid };
-            http.PostAsync("http://" + Environment.GetEnvironmentVariable("QUIZ_HTTP_SERVER") + "/Skill", new FormUrlEncodedContent(form)).Result.EnsureSuccessStatusCode();
+            Play.Post("Skill", "action", (i / 2).ToString(), "reqType", (1 + i % 2).ToString(), "uid", GlobalConst.account.uid);
         }
     }
 
@@ -189,7 +184,7 @@ public class BattleJobTests
         // 15 秒倒计时到了: 用选中的经验卡发出匹配请求, 显示寻找对手
         See(play, Menu + "FindPlayer", Menu + "Prop");
         Assert.Equal("0", Play.Text(Prop + "Timer"));
-        Assert.Matches(" > 2,1,0 .*\"expCardType\":4}", play.ServerLog.ToString());
+        Assert.Matches(" > 2,1,0 .*\"expCardType\":4}", play.ServerText());
         See(play, Battle);
         Leave(play);
 
@@ -262,7 +257,7 @@ public class BattleJobTests
             peer.Answer(false, q.right % 3 + 1, 370, 0);
         }
         Assert.Equal(((int)score).ToString(), Score("PlayerInfoOne"));
-        play.Until(() => play.ServerLog.ToString().Contains(" > 4,1,4 {"), "the game's submit");
+        play.Until(() => play.ServerText().Contains(" > 4,1,4 {"), "the game's submit");
         peer.Fight(SUBMIT_RATE_CREQ, new SubmitRateDTO { score = 370 });
         Assert.Equal(-1, ((RecvResultDTO)peer.Await(play, SUBMIT_RATE_SRES).message).gameResult);
         See(play, Over + "HeadSprite");
@@ -279,7 +274,7 @@ public class BattleJobTests
         See(play, Battle);
         Assert.Equal(PlayerType.AI, GlobalConst.playerType);
         Assert.Contains(Opponent(), server::GameServer.Rules.RobotNames);
-        int robot() => play.ServerLog.ToString().Split('\n').Count(l => l.Contains(" > 7,1,18 "));
+        int robot() => play.ServerText().Split('\n').Count(l => l.Contains(" > 7,1,18 "));
         float robotScore = 0;
         for (int round = 1; round <= 5; round++)
         {
@@ -302,7 +297,7 @@ public class BattleJobTests
         See(play, Over + "HeadSprite");
         Assert.Equal(new[] { "Success", "+25", "=35", "+20", "+0", "=20" }, Result(GoldAndExp));
         // 机器人的最终得分由游戏算出发给服务器, 结算按它比较
-        Assert.Matches(@"\(type 7, school 1\): \d+ vs " + robotScore + " -> 1,", play.ServerLog.ToString());
+        Assert.Matches(@"\(type 7, school 1\): \d+ vs " + robotScore + " -> 1,", play.ServerText());
     }
 
     [Fact]
@@ -488,7 +483,7 @@ public class BattleJobTests
         Assert.Equal(1000, GlobalConst.goldTotal);
         RecvResultDTO won = (RecvResultDTO)second.Await(play, OPPONENT_RUN_WIN_SRES).message;
         Assert.Equal((1, 25), (won.gameResult, won.goldNumberBasic));
-        Assert.Contains("(type 4, school 1): 0 vs 0 -> -1, gold -25 (left 1000)", play.ServerLog.ToString());
+        Assert.Contains("(type 4, school 1): 0 vs 0 -> -1, gold -25 (left 1000)", play.ServerText());
     }
 
     [Fact]
@@ -522,6 +517,6 @@ public class BattleJobTests
         play.Wait(0.5f);
         play.Do("back");
         See(play, Menu + "SelectLevel", Battle);
-        Assert.Contains(" > 4,1,20", play.ServerLog.ToString());
+        Assert.Contains(" > 4,1,20", play.ServerText());
     }
 }

@@ -1,15 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
-using System.Net.Sockets;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Example;
 using GameProtocol;
 using GameProtocol.dto;
-using NetFrame.auto;
 using UnityEngine;
 using Xunit;
 
@@ -51,30 +47,6 @@ public class LoginJobTests
         play.Frames(3);
     }
 
-    /// <summary>另一台设备: 直接用套接字注册一个游客, 连接保持在线</summary>
-    static TcpClient Guest(Play play, out string uid)
-    {
-        TcpClient tcp = new TcpClient("127.0.0.1", play.SocketPort);
-        tcp.ReceiveTimeout = 5000;
-        byte[] data = MessageEncoding.Encode(new SocketModel(0, 0, LoginProtocol.GUEST_REQUID_CREQ, "甲"));
-        tcp.GetStream().Write(data, 0, data.Length);
-        uid = ((AccountInfoDTO)MessageEncoding.Read(tcp.GetStream()).message).uid;
-        return tcp;
-    }
-
-    static string Post(params string[] fields)
-    {
-        Dictionary<string, string> form = new Dictionary<string, string>();
-        for (int i = 0; i < fields.Length; i += 2)
-        {
-            form[fields[i]] = fields[i + 1];
-        }
-        using (HttpClient http = new HttpClient())
-        {
-            string url = "http://" + Environment.GetEnvironmentVariable("QUIZ_HTTP_SERVER") + "/GetUserInfo";
-            return http.PostAsync(url, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
-        }
-    }
 
     static string SmsCode(Play play)
     {
@@ -85,8 +57,8 @@ public class LoginJobTests
     /// <summary>给账户绑定手机号 (GetUserInfo action 3 发验证码, action 2 绑定)</summary>
     static void Bind(Play play, string uid, string password)
     {
-        Post("action", "3", "uid", uid, "phone", Phone);
-        Assert.Contains("true", Post("action", "2", "uid", uid, "phone", Phone, "pwd", GlobalData.GenerateFileMD5Upper(password), "sms", SmsCode(play)));
+        Play.Post("GetUserInfo", "action", "3", "uid", uid, "phone", Phone);
+        Assert.Contains("true", Play.Post("GetUserInfo", "action", "2", "uid", uid, "phone", Phone, "pwd", GlobalData.GenerateFileMD5Upper(password), "sms", SmsCode(play)));
     }
 
     static void PhoneLogin(Play play)
@@ -149,7 +121,10 @@ public class LoginJobTests
         using (Play play = new Play())
         {
             string uid;
-            Guest(play, out uid).Close();
+            using (Peer other = new Peer(play, "甲"))
+            {
+                uid = other.Uid;
+            }
             Bind(play, uid, "123456");
             PhoneLogin(play);
             Type(play, "LoginMgr/Enter/CellphoneInput", Phone);
@@ -176,10 +151,9 @@ public class LoginJobTests
     {
         using (Play play = new Play())
         {
-            string uid;
-            using (Guest(play, out uid))
+            using (Peer other = new Peer(play, "甲"))
             {
-                Bind(play, uid, "123456");
+                Bind(play, other.Uid, "123456");
                 PhoneLogin(play);
                 play.Do("click LoginMgr/Enter/EnterButton");
                 Assert.Equal("手机号不能为空", Message());

@@ -3,9 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Net.Http;
 using System.Net.Sockets;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using GameProtocol;
@@ -47,19 +45,11 @@ public class MenuJobTests
         }
     }
 
-    /// <summary>像另一个客户端那样发 HTTP 表单</summary>
-    static string Post(string endpoint, string form)
-    {
-        using HttpClient http = new HttpClient();
-        StringContent body = new StringContent("uid=" + GlobalConst.account.uid + "&" + form, Encoding.UTF8, "application/x-www-form-urlencoded");
-        return http.PostAsync("http://" + Environment.GetEnvironmentVariable("QUIZ_HTTP_SERVER") + "/" + endpoint, body).Result.Content.ReadAsStringAsync().Result;
-    }
-
     /// <summary>开始训练技能并立刻用钻石完成</summary>
     static void UpgradeSkill(int skill)
     {
-        Assert.Contains("\"success\":true", Post("Skill", "action=" + skill + "&reqType=1"));
-        Assert.Contains("\"success\":true", Post("Skill", "action=" + skill + "&reqType=2"));
+        Assert.Contains("\"success\":true", Play.Post("Skill", "uid", GlobalConst.account.uid, "action", skill.ToString(), "reqType", "1"));
+        Assert.Contains("\"success\":true", Play.Post("Skill", "uid", GlobalConst.account.uid, "action", skill.ToString(), "reqType", "2"));
     }
 
     /// <summary>打开技能界面, 等回复及其引出的追问: 服务器日志 0.3 秒 (实际时间) 不再增长</summary>
@@ -71,9 +61,9 @@ public class MenuJobTests
         Stopwatch quiet = Stopwatch.StartNew();
         play.Until(() =>
         {
-            if (play.ServerLog.ToString().Length != length)
+            if (play.ServerText().Length != length)
             {
-                length = play.ServerLog.ToString().Length;
+                length = play.ServerText().Length;
                 quiet.Restart();
             }
             return quiet.ElapsedMilliseconds > 300;
@@ -151,7 +141,7 @@ public class MenuJobTests
         Assert.Matches("^00:(30:00|29:5)", T(gold + "Time"));
         // 空的金库点了不算
         Click(play, "SelectOption/Acquiremoney");
-        Assert.DoesNotContain("GetAddUpGold action=0", play.ServerLog.ToString());
+        Assert.DoesNotContain("GetAddUpGold action=0", play.ServerText());
         // 金库 30 分钟装满 200 金币: 实际时间过 9 秒才有 1 枚
         Thread.Sleep(Math.Max(0, 9500 - (int)(DateTime.Now - start).TotalMilliseconds));
         play.Until(() => T(gold + "goldNum") != "0/200", "gold in the vault");
@@ -163,7 +153,7 @@ public class MenuJobTests
         Assert.Equal("0/200", T(gold + "goldNum"));
         Assert.Matches("^00:(30:00|29:5)", T(gold + "Time"));
         play.Until(() => T("SelectOption/Message/GoldLabel") == GlobalConst.goldTotal.ToString(), "the new total");
-        Assert.Contains("action=0 uid=" + GlobalConst.account.uid + " -> {\"gold\":" + (GlobalConst.goldTotal - 1000) + ",", play.ServerLog.ToString());
+        Assert.Contains("action=0 uid=" + GlobalConst.account.uid + " -> {\"gold\":" + (GlobalConst.goldTotal - 1000) + ",", play.ServerText());
     }
 
     [Fact]
@@ -228,7 +218,7 @@ public class MenuJobTests
         Click(play, Skills + "noMoney/Close");
         Assert.False(S(Skills + "noMoney"));
 
-        Assert.Contains("\"success\":\"true\"", Post("Charge", "action=0&diamondNr=5"));
+        Assert.Contains("\"success\":\"true\"", Play.Post("Charge", "uid", GlobalConst.account.uid, "action", "0", "diamondNr", "5"));
         Click(play, Item + "6");
         play.Until(() => S(Skills + "noMoney"), "the no-money panel");
         Assert.Equal("您的钻石不足，请去商店购买", T(Skills + "noMoney/bg/Label"));
@@ -248,7 +238,7 @@ public class MenuJobTests
     static string Verify(Play play, string phone, string password, string again, string code = null)
     {
         Swap(play, Info + "Verify", Info + "Bound");
-        code ??= Regex.Match(play.ServerLog.ToString(), "SMS to " + phone + ": (\\d{6})").Groups[1].Value;
+        code ??= Regex.Match(play.ServerText(), "SMS to " + phone + ": (\\d{6})").Groups[1].Value;
         Type(play, M + Info + "Verify/CellphoneInput", code);
         Type(play, M + Info + "Verify/PasswordInput", password);
         Type(play, M + Info + "Verify/ArePasswordInput", again);
@@ -301,13 +291,13 @@ public class MenuJobTests
         Click(play, Info + "InfoBG/BoundButton");
         SendPhone(play, "12800138000");
         Assert.Equal("请输入正确的手机号", Message());
-        Assert.DoesNotContain("SMS to", play.ServerLog.ToString());
+        Assert.DoesNotContain("SMS to", play.ServerText());
         SendPhone(play, "13900139000");
         string code = Verify(play, "13900139000", "123456", "654321");
         Assert.Equal("两次输入的密码不相符", Message());
         Verify(play, "13900139000", "654321", "654321", code == "000000" ? "111111" : "000000");
         play.Until(() => Message() == "手机号绑定失败！", "the refused code");
-        Assert.DoesNotContain("bound to phone", play.ServerLog.ToString());
+        Assert.DoesNotContain("bound to phone", play.ServerText());
     }
 
     [Fact]
@@ -356,7 +346,7 @@ public class MenuJobTests
             AndroidJavaObject.StoreAnswersPaid(false);
         }
         Assert.Equal(("购买成功！", 65), (Message(), GlobalConst.diamondTotal));
-        Assert.Contains(GlobalConst.account.uid + ": +65 diamonds", play.ServerLog.ToString());
+        Assert.Contains(GlobalConst.account.uid + ": +65 diamonds", play.ServerText());
     }
 
     [Fact]
@@ -513,14 +503,14 @@ public class MenuJobTests
         bool Full(int i) => Play.Object(M + Item + i + "/Full").GetComponent<UILabel>().enabled;
         play.Wait(0.4f);
         play.Do("back");
-        play.Until(() => Application.loadedLevelName == "Login" && play.ServerLog.ToString().Contains("connection 1 closed"), "the logout");
+        play.Until(() => Application.loadedLevelName == "Login" && play.ServerText().Contains("connection 1 closed"), "the logout");
         // 满级 10 要 19 级; 钻石来自升级的奖励
         WinBossFights(play, uid, 19);
         for (int lv = 0; lv < server::GameServer.Rules.MaxSkillLv; lv++)
         {
             UpgradeSkill(0);
         }
-        play.Until(() => play.ServerLog.ToString().Contains("connection 2 closed"), "the logout");
+        play.Until(() => play.ServerText().Contains("connection 2 closed"), "the logout");
 
         play.Do("click LoginMgr/EnterSelect/UserButton");
         play.Until(() => Application.loadedLevelName == "Menu" && MenuDataIn, "the menu");

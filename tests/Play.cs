@@ -1,8 +1,10 @@
 extern alias server;
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
@@ -16,7 +18,7 @@ using Xunit;
 public sealed class Play : IDisposable
 {
     public readonly server::GameServer.Server Server;
-    public readonly StringWriter ServerLog = new StringWriter();
+    readonly StringWriter ServerLog = new StringWriter();
     readonly TextWriter serverLog;
     public readonly int SocketPort = FreePort();
     readonly string dataPath = Path.Combine(Path.GetTempPath(), "quizduel-" + Guid.NewGuid().ToString("N"));
@@ -91,6 +93,22 @@ public sealed class Play : IDisposable
         lock (serverLog)
         {
             return ServerLog.ToString();
+        }
+    }
+
+    /// <summary>像另一个客户端那样向替身服务器的 HTTP 接口发表单 (字段名, 值, ...)</summary>
+    public static string Post(string endpoint, params string[] fields)
+    {
+        Dictionary<string, string> form = new Dictionary<string, string>();
+        for (int i = 0; i < fields.Length; i += 2)
+        {
+            form[fields[i]] = fields[i + 1];
+        }
+        using (HttpClient http = new HttpClient())
+        {
+            HttpResponseMessage response = http.PostAsync("http://" + Environment.GetEnvironmentVariable("QUIZ_HTTP_SERVER") + "/" + endpoint, new FormUrlEncodedContent(form)).Result;
+            response.EnsureSuccessStatusCode();
+            return response.Content.ReadAsStringAsync().Result;
         }
     }
 
