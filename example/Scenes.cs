@@ -192,15 +192,14 @@ namespace Example
             battle.AddComponent<BattelIndex>();
             Child(battle, "PlayerInfoOne").AddComponent<BattleHeadInfo>();
             Child(battle, "PlayerInfoTwo").AddComponent<BattleHeadInfo>();
-            foreach (string title in new[] { "TitleOne", "TitleTwo", "TitleThree" })
+            // 答案和道具都可被选中, 焦点同步改它们的第二个 UIButton
+            foreach (string selectable in new[] { "TitleOne", "TitleTwo", "TitleThree", "LeftSkill", "RightSkill" })
             {
-                GameObject button = Child(battle, "BG/" + title);
+                GameObject button = Child(battle, "BG/" + selectable);
                 button.AddComponent<ButtonType>();
                 button.AddComponent<UIButton>();
                 button.AddComponent<UIButton>();
             }
-            Child(battle, "BG/LeftSkill").AddComponent<ButtonType>();
-            Child(battle, "BG/RightSkill").AddComponent<ButtonType>();
             GameObject over = Child(battle, "OverAndWin", false);
             Child(over, "opponent", false);
             GameObject cancel = Child(over, "opponent/Cancel");

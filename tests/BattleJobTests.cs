@@ -282,6 +282,11 @@ public class BattleJobTests
             Stopwatch clock = Stopwatch.StartNew();
             int before = robot();
             Choose(play, Known());
+            if (round == 2)
+            {
+                // 答完后选中道具 (已答题, 蛋不扔出): 焦点同步也要改它的第二个 UIButton
+                Click(play, BG + "RightSkill");
+            }
             // 机器人在抽到的秒数 (1..13) 答题; 答对得 100 * (1 + 剩余秒数 / 15), 最后一题加倍
             play.Until(() => robot() > before, "the robot's answer", 16);
             double seconds = clock.Elapsed.TotalSeconds;
