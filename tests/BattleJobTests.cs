@@ -243,12 +243,20 @@ public class BattleJobTests
         peer.Answer(false, q.right % 3 + 1, 190, 0);
 
         q = NextQuestion(play, peer, false);
+        // 引擎发来回到前台的 OnApplicationPause(false): 计时仍按前台走, 超时不退出房间
+        play.Until(() => Play.Text(BG + "TimeLabel") == "14", "the countdown's first second");
+        Host.Pause(false);
         peer.Answer(true, q.right, 370, 1);
         play.Until(() => Score("PlayerInfoTwo") == "370", "the opponent's bar");
         // 不答: 时间到 (实时 15 秒) 时替玩家发出不得分的答案
         AnswerDTO timeout = GamesAnswer(play, peer, 20);
         Assert.Equal((false, (int)score), (timeout.isRight, timeout.score));
         play.Until(() => Play.Text(BG + "TimeLabel") == "0", "the countdown at 0");
+        // 不走帧, 实时过一秒: 计时器在 0 上再走一次
+        System.Threading.Thread.Sleep(1200);
+        // 时间到了再推摇杆: 已不在答题时间里, 鸡蛋不扔出
+        play.Do("axis Horizontal 1");
+        Assert.Equal("4", Play.Text(BG + "RightSkill/Number"));
 
         for (int round = 4; round <= 5; round++)
         {
@@ -257,6 +265,7 @@ public class BattleJobTests
             peer.Answer(false, q.right % 3 + 1, 370, 0);
         }
         Assert.Equal(((int)score).ToString(), Score("PlayerInfoOne"));
+        Assert.DoesNotContain(" > 4,1,26", play.ServerText());
         play.Until(() => play.ServerText().Contains(" > 4,1,4 {"), "the game's submit");
         peer.Fight(SUBMIT_RATE_CREQ, new SubmitRateDTO { score = 370 });
         Assert.Equal(-1, ((RecvResultDTO)peer.Await(play, SUBMIT_RATE_SRES).message).gameResult);
@@ -442,8 +451,11 @@ public class BattleJobTests
         Assert.False(Play.Showing(Over + "Achievement5"));
         play.Wait(0.5f);
         GameObject levelUp = Play.Object(Over + "Achievement0");
-        Click(play, Over + "Achievement0/Continue");
+        int diamonds = GlobalConst.diamondTotal;
+        // 继续按了两次: 奖励只记一次
+        Click(play, Over + "Achievement0/Continue", Over + "Achievement0/Continue");
         play.Until(() => Play.Showing(Over + "Achievement5") && !levelUp.activeInHierarchy, "the bankruptcy");
+        Assert.Equal(diamonds + 10, GlobalConst.diamondTotal);
         Assert.Equal("你已破产！", Achievement(5).Item1);
         Click(play, Over + "HeadSprite/AgainButton");
         See(play, Over + "noMoney");

@@ -272,6 +272,17 @@ public class LoginJobTests
             play.Do("click LoginMgr/Bound/SendButton");
             play.Until(() => Play.Showing("LoginMgr/Verify") && !Play.Showing("LoginMgr/Bound"), "the verify screen");
             Assert.Equal("验证码发送失败！", Message());
+            // 重新获取验证码后离开, 再进来: 又能获取
+            play.Do("click LoginMgr/Verify/GetNewButton");
+            UIButton getNew = Play.Object("LoginMgr/Verify/GetNewButton").GetComponent<UIButton>();
+            Assert.False(getNew.isEnabled);
+            play.Do("back");
+            play.Until(() => Play.Showing("LoginMgr/Enter") && !Play.Showing("LoginMgr/Verify"), "back at the phone login");
+            play.Do("click LoginMgr/Enter/ForgetButton");
+            play.Until(() => Play.Showing("LoginMgr/Bound"), "the bound screen");
+            play.Do("click LoginMgr/Bound/SendButton");
+            play.Until(() => Play.Showing("LoginMgr/Verify") && !Play.Showing("LoginMgr/Bound"), "the verify screen");
+            Assert.True(getNew.isEnabled);
 
             Type(play, "LoginMgr/Verify/CellphoneInput", "12345");
             Type(play, "LoginMgr/Verify/PasswordInput", "654321");

@@ -149,6 +149,14 @@ public class MenuJobTests
 
         Click(play, "SelectOption/Acquiremoney");
         play.Until(() => GlobalConst.goldTotal > 1000, "the collected gold");
+        // 金币动画 (2.6 秒) 没放完就离开又回来: 手柄仍能选到收金币的按钮
+        UIKeyNavigation navigation = Play.Object(M + gold).GetComponent<UIKeyNavigation>();
+        Assert.False(navigation.enabled);
+        Click(play, "SelectOption/Message");
+        Swap(play, "PlayerInfo", "SelectOption");
+        Click(play, Info + "InfoBG/CloseButton");
+        Swap(play, "SelectOption", "PlayerInfo");
+        Assert.True(navigation.enabled);
         play.Frames(3);
         Assert.Equal("0/200", T(gold + "goldNum"));
         Assert.Matches("^00:(30:00|29:5)", T(gold + "Time"));
@@ -197,6 +205,17 @@ public class MenuJobTests
         play.Do("select " + M + Item + "1", "back");
         play.Until(() => S("SelectOption") && !S("SkillUI") && MenuDataIn, "the menu");
         Assert.True(S(badge));
+
+        // 快速完成的钻石不够 (-5): 没钱面板照样能关
+        Assert.Contains("\"success\":\"true\"", Play.Post("Charge", "uid", GlobalConst.account.uid, "action", "0", "diamondNr", "15"));
+        OpenSkills(play, "1");
+        Click(play, Item + "2", Skills + "opponent/YES");
+        play.Until(() => T(Skills + "UserInfo/PlayerDiamond") == "0", "the second training");
+        Click(play, Item + "2", Skills + "quickUpgrade/YES_QuickUpgrade");
+        play.Until(() => S(Skills + "noMoney"), "the no-money panel");
+        Assert.Equal("您的钻石不足，请去商店购买", T(Skills + "noMoney/bg/Label"));
+        Click(play, Skills + "noMoney/Close");
+        Assert.False(S(Skills + "noMoney"));
     }
 
     [Fact]
@@ -403,6 +422,25 @@ public class MenuJobTests
         Host.Step(0.05f, null, null, new Dictionary<string, float> { { "Vertical", 1f } });
         Assert.Same(b1.gameObject, UICamera.selectedObject);
         Host.Reset();
+
+        // 横向带滚动条: 右移滚动条前进半格, 左移退回
+        Transform row = new GameObject("Row").transform;
+        UISlider slider = new GameObject("Slider").AddComponent<UISlider>();
+        SelectButton Wide(string name, float x, bool selected = false) => Attach<SelectButton>(row, name, x, 0, b =>
+        {
+            b.moveement = SelectButton.MoveEmentMy.Horizontal;
+            b.isHaveSlider = true;
+            b.isSelect = selected;
+            b.slider = slider;
+            b.GetComponent<UISprite>().localSize = new Vector2(1000, 100);
+        });
+        Wide("L", -100);
+        SelectButton middle = Wide("M", 0, true), right = Wide("R", 100);
+        Key(KeyCode.RightArrow, right);
+        Assert.Equal(0.5f, slider.value, 3);
+        Key(KeyCode.LeftArrow, middle);
+        Assert.Equal(0f, slider.value, 3);
+        Host.Reset();
     }
 
     [Fact]
@@ -457,7 +495,6 @@ public class MenuJobTests
         Assert.True(On(pattern, "Apply"));
         Assert.StartsWith("天梯排名是指", Label(pattern, "ExplainLabel"));
         Assert.Equal(("1000", "已有7人报名"), (Label(pattern, "Apply/GoldBg/GoldLabel"), Label(pattern, "Apply/ApplyNumber")));
-        pattern.transform.Find("Huntsman").GetComponent<SelectButton>().isSelect = false;
         UICamera.selectedObject = pattern.transform.Find("Apply/ApplyButton").gameObject;
         foreach ((int before, int after) in new[] { (999, 999), (1500, 500) })
         {

@@ -72,6 +72,11 @@ public class Achievement : MonoBehaviour
         {
             case "Continue":
 
+                //奖励已在发放 (粒子在放): 再按继续不重复记奖励
+                if (goldParticle.activeSelf)
+                {
+                    return;
+                }
                 switch (this.gameObject.name)
                 {
                     case "Achievement":

@@ -387,14 +387,14 @@ public class BattleInfo : MonoBehaviour
 		
 			if(Input.GetAxis("Horizontal") > 0.25f)
 			{
-				if(nowTimerUiShowSecond > 0 || selectTitle == 0 || timeIn == true)
+				if(nowTimerUiShowSecond > 0 && selectTitle == 0 && timeIn == true)
 				{
 					this.RightDown();
 				}
 			}
 			else if(Input.GetAxis("Horizontal") < -0.25f)
 			{
-				if(nowTimerUiShowSecond > 0 || selectTitle == 0 || timeIn == true)
+				if(nowTimerUiShowSecond > 0 && selectTitle == 0 && timeIn == true)
 				{
 					this.LeftDown();
 				}
@@ -795,7 +795,7 @@ public class BattleInfo : MonoBehaviour
 			if(dto.isRight)
 			{
 				rightRight.SetActive(true);
-				if(battleAnsID != ansID)
+				if(dto.itemId != ansID)
 				{
 					switch(battleAnsID)
 					{
@@ -1352,9 +1352,9 @@ public class BattleInfo : MonoBehaviour
 		titleThreeLabel.text = answerInfo[2].ans;
 	}
 
-	void OnApplicationPause()
+	void OnApplicationPause(bool pauseStatus)
     {
-		if(isPause)
+		if(!pauseStatus)
 		{
 			isPause = false;
 			timerThread.isBackground = false;

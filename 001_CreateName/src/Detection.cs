@@ -50,7 +50,7 @@ public class Detection {
         if (v_PhoneTwo != "3" && v_PhoneTwo != "5" && v_PhoneTwo != "8" && v_PhoneTwo != "7" && v_PhoneTwo != "4") {
             return "请输入正确的手机号";
         }
-        if (v_PhoneNumber.Length < 11)
+        if (v_PhoneNumber.Length != 11)
         {
             return "手机号位数错误";
         }

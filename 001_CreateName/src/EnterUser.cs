@@ -46,12 +46,12 @@ public class EnterUser : MonoBehaviour {
                     "Account",
                     "password",
                     DbSqliteAccess.getInstance.GetOneUid());
-                rememberPWD.startsActive = true;
+                rememberPWD.value = true;
             }
             else
             {
                 password.text = string.Empty;
-                rememberPWD.startsActive = false;
+                rememberPWD.value = false;
             }
         }
     }

@@ -46,6 +46,7 @@ public class FightLordHandler : IHandler
             //退出对战中的房间 新的对战开始后 对方退出了
             case FightLordProtocol.GAMEOVER_QUITROOM_SRES:
                 Debug.Log("QUITROOM_SRES:" + model.command);
+                EventDispatcher.Instance().DispatchEvent("OpponentQuitRoom", model.message);
                 break;
             //对战中 本地玩家退出了
             case FightLordProtocol.NORMAL_GAMING_QUITROOM_OK_SRES :

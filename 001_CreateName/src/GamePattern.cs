@@ -54,7 +54,7 @@ public class GamePattern : MonoBehaviour
         {
             character = character2;
         }
-        else if (UICamera.selectedObject.gameObject == applyButton.gameObject)
+        if (UICamera.selectedObject.gameObject == applyButton.gameObject)
         {
             if (GlobalConst.goldTotal < applyGold)
             {

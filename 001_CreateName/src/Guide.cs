@@ -285,6 +285,7 @@ public class Guide : MonoBehaviour
             case GuideStep.Subject:
                 if (guideUI[7].transform.Find("Button").gameObject.activeSelf)
                 {
+                    StopAllCoroutines();
                     StartCoroutine(SceneSubject(guideUI[7], guideUI[8], GuideStep.EggFrame));
                 }
                 else
@@ -297,6 +298,7 @@ public class Guide : MonoBehaviour
             case GuideStep.EggFrame:
                 if (guideUI[8].transform.Find("Button2").gameObject.activeSelf)
                 {
+                    StopAllCoroutines();
                     StartCoroutine(SceneSubject(guideUI[8], guideUI[9], GuideStep.EggFrame2));
                 }
                 else
@@ -524,7 +526,7 @@ public class Guide : MonoBehaviour
                 yield return new WaitForSeconds(0.02f);
             }
             clover.transform.localScale = new Vector3(1f, 1f, 1f);
-            clover.transform.localRotation = new Quaternion(0, 0, 0, 0);
+            clover.transform.localRotation = Quaternion.identity;
             clover.transform.localPosition -= new Vector3(0, 30, 0);
             for (int i = 0; i < 33; i++)
             {

@@ -74,7 +74,7 @@ public class HttpConnect : MonoBehaviour {
 				}else{
 					Parameters+="&";
 				}
-				Parameters += post_arg.Key+"="+post_arg.Value;
+				Parameters += post_arg.Key+"="+Uri.EscapeDataString(post_arg.Value);
 			}
 		} else {
 			Parameters = string.Empty;

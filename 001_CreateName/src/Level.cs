@@ -517,8 +517,9 @@ public class Level : MonoBehaviour {
         {
             uiSlider.value = Mathf.Lerp(from, to, time);
             yield return 0;
-            time += Time.fixedDeltaTime * 2;
+            time += Time.deltaTime * 2;
         }
+        uiSlider.value = to;
     }
 
     void SchoolInfo(string[] str)

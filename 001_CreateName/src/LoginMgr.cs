@@ -167,6 +167,7 @@ public class LoginMgr : MonoBehaviour
     {
         DbSqliteAccess.getInstance.deleteCols("Account");
         DbSqliteAccess.getInstance.deleteCols("PlayerInfo");
+        DbSqliteAccess.getInstance.deleteCols("SkillTime");
 
         GameProtocol.dto.AccountInfoDTO dto = eb.eventValue as GameProtocol.dto.AccountInfoDTO;
 
@@ -256,9 +257,9 @@ public class LoginMgr : MonoBehaviour
 
     public void EnterUsetClose()
     {
-        StartCoroutine(Conceal(enter, enterSelect));
+        StartCoroutine(Conceal(enterSelect, enter));
         enter.PlayReverse();
-        enterSelect.PlayReverse();
+        enterSelect.PlayForward();
         DbSqliteAccess.getInstance.CloseSqlConnection();
     }
 

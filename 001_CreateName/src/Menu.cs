@@ -48,6 +48,7 @@ public class Menu : MonoBehaviour
         selectlevel = transform.Find("SelectLevel").GetComponent<TweenAlpha>();
         skillui = transform.Find("SkillUI").GetComponent<TweenAlpha>();
         findplayer = transform.Find("FindPlayer").GetComponent<TweenAlpha>();
+        battle = transform.Find("Battle").GetComponent<TweenAlpha>();
         shopping = transform.Find("Shopping").GetComponent<TweenAlpha>();
         billboard = transform.Find("Billboard").GetComponent<TweenAlpha>();
         Prop = transform.Find("Prop").GetComponent<TweenAlpha>();
@@ -75,6 +76,7 @@ public class Menu : MonoBehaviour
             PhotonConnect.GetInstance.MessageSend(GlobalConst.MsgType.excuteFunction, GlobalConst.Function.LaterRequest, -1, null);
             NetIO.Instance.Quit();
             StartCoroutine("ReLogin");
+            enabled = false;
 
         }
     }

@@ -36,13 +36,15 @@ public class MenuMessage : MonoBehaviour {
         gameObject.SetActive(true);
         Tp.PlayForward();
         Label.text = name;
-        StartCoroutine(Close());
+        StopCoroutine("Close");
+        StartCoroutine("Close");
     }
 
     public void Show(string name, bool isShow)
     {
         if (isShow)
         {
+            StopCoroutine("Close");
             gameObject.SetActive(true);
             Tp.PlayForward();
             Label.text = name;

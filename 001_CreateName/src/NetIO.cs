@@ -38,10 +38,11 @@ public class NetIO
     {
         Quit();
         string server = Environment.GetEnvironmentVariable("QUIZ_SOCKET_SERVER") ?? "127.0.0.1:6650";
+        TcpClient tcp = null;
         try
         {
             string[] address = server.Split(':');
-            TcpClient tcp = new TcpClient();
+            tcp = new TcpClient();
             tcp.Connect(address[0], int.Parse(address[1]));
             lock (writeLock)
             {
@@ -56,6 +57,7 @@ public class NetIO
         catch (Exception e)
         {
             Debug.Log("连接服务器失败: " + e.Message);
+            tcp?.Close();
             Closed(null);
         }
     }
@@ -130,6 +132,10 @@ public class NetIO
             }
             client = null;
             stream = null;
+        }
+        if (PhotonConnect.GetInstance != null)
+        {
+            PhotonConnect.GetInstance.isConnected = false;
         }
     }
 }

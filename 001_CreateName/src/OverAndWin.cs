@@ -200,7 +200,7 @@ public class OverAndWin : MonoBehaviour {
 			GlobalConst.defeatTimes++;
 			//挑战关主成功
 			if(GlobalConst.defeatTimes >= 2){
-				GameObject ach = Instantiate(achievement,Vector3.zero,new Quaternion(0,0,0,0)) as GameObject;
+				GameObject ach = Instantiate(achievement,Vector3.zero,Quaternion.identity) as GameObject;
 				ach.name = "Achievement4";
 				ach.transform.parent = achievement.transform.parent;
 				ach.transform.localScale = new Vector3(1,1,1);
@@ -305,7 +305,7 @@ public class OverAndWin : MonoBehaviour {
 
 		//成就信息
 		if(recv.isUpgrade){
-			GameObject ach = Instantiate(achievement,Vector3.zero,new Quaternion(0,0,0,0)) as GameObject;
+			GameObject ach = Instantiate(achievement,Vector3.zero,Quaternion.identity) as GameObject;
 			ach.name = "Achievement0";
 			ach.transform.parent = achievement.transform.parent;
 			ach.transform.localScale = new Vector3(1,1,1);
@@ -323,7 +323,7 @@ public class OverAndWin : MonoBehaviour {
 		}
 
 		if(recv.mainAchievment_AwardGold != 0){
-			GameObject ach = Instantiate(achievement,Vector3.zero,new Quaternion(0,0,0,0)) as GameObject;
+			GameObject ach = Instantiate(achievement,Vector3.zero,Quaternion.identity) as GameObject;
 			ach.name = "Achievement1";
 			ach.transform.parent = achievement.transform.parent;
 			ach.transform.localScale = new Vector3(1,1,1);
@@ -340,7 +340,7 @@ public class OverAndWin : MonoBehaviour {
 		}
 	
 		if(recv.sglGoldAchievment_AwardGold != 0){
-			GameObject ach = Instantiate(achievement,Vector3.zero,new Quaternion(0,0,0,0)) as GameObject;
+			GameObject ach = Instantiate(achievement,Vector3.zero,Quaternion.identity) as GameObject;
 			ach.name = "Achievement2";
 			ach.transform.parent = achievement.transform.parent;
 			ach.transform.localScale = new Vector3(1,1,1);
@@ -357,7 +357,7 @@ public class OverAndWin : MonoBehaviour {
 		}
 	
 		if(recv.totalGoldAchievment_AwardGold != 0){
-			GameObject ach = Instantiate(achievement,Vector3.zero,new Quaternion(0,0,0,0)) as GameObject;
+			GameObject ach = Instantiate(achievement,Vector3.zero,Quaternion.identity) as GameObject;
 			ach.name = "Achievement3";
 			ach.transform.parent = achievement.transform.parent;
 			ach.transform.localScale = new Vector3(1,1,1);
@@ -375,7 +375,7 @@ public class OverAndWin : MonoBehaviour {
 
 		//破产
 		if(recv.totalLeftGold <=0){
-			GameObject ach = Instantiate(achievement,Vector3.zero,new Quaternion(0,0,0,0)) as GameObject;
+			GameObject ach = Instantiate(achievement,Vector3.zero,Quaternion.identity) as GameObject;
 			ach.name = "Achievement5";
 			ach.transform.parent = achievement.transform.parent;
 			ach.transform.localScale = new Vector3(1,1,1);
@@ -634,7 +634,10 @@ public class OverAndWin : MonoBehaviour {
 	}
 
 	//游戏退出后台
-	private void OnApplicationPause(){
+	private void OnApplicationPause(bool pauseStatus){
+		if(!pauseStatus){
+			return;
+		}
 		switch(GlobalConst.playerType){
 			case PlayerType.Player:
 				PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,20,null);

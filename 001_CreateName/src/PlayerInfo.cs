@@ -191,12 +191,12 @@ public class PlayerInfo : MonoBehaviour {
             if (jd["success"].ToString() == "true")
             {
                 Menu._instance.ShowMessage("头像更改成功！");
+                SetHead(lastSelected.name.Remove(0, 4));
             }
             else
             {
                 Menu._instance.ShowMessage("头像更改失败！");
             }
-            SetHead(lastSelected.name.Remove(0, 4));
             
         }
         else
@@ -294,8 +294,9 @@ public class PlayerInfo : MonoBehaviour {
         {
             uiSlider.value = Mathf.Lerp(from, to, time);
             yield return 0;
-            time += Time.fixedDeltaTime * 2;
+            time += Time.deltaTime * 2;
         }
+        uiSlider.value = to;
         
     }
 }

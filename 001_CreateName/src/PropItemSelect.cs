@@ -177,6 +177,7 @@ public class PropItemSelect : MonoBehaviour
         if (int.Parse(label.text) <= 0)
         {
             Menu._instance.ShowMessage("经验卡数量不足！");
+            selectItem.enabled = false;
             return false;
         }
         if (selectItem.enabled)
@@ -284,9 +285,9 @@ public class PropItemSelect : MonoBehaviour
             Menu._instance.ShowScene(Menu.UIType.FindPlayer, Menu.UIType.Prop);
         }
     }
-    private void OnApplicationPause()
+    private void OnApplicationPause(bool pauseStatus)
     {
-        if (!isBackground)
+        if (pauseStatus)
         {
             if (GlobalConst.isPKAgain)
             {

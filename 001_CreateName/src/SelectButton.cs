@@ -203,7 +203,7 @@ public class SelectButton : MonoBehaviour {
             }
         }else {
             if (!IsMoveToUp(nextbutton.leftButton)) {
-                IsMoveToDown(fiest);
+                IsMoveToUp(fiest);
             }
         }
     }

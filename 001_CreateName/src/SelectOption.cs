@@ -55,6 +55,7 @@ public class SelectOption : MonoBehaviour {
         isShow = false;
         StopCoroutine("GoldParticleAnim");
         goldParticle.SetActive(false);
+        transform.Find("Acquiremoney").GetComponent<UIKeyNavigation>().enabled = true;
     }
 
 	// Use this for initialization

@@ -182,7 +182,7 @@ public class ShoppingGold : MonoBehaviour {
 	
 	void Request(string result){
 		Debug.Log (result);
-		if(result == string.Empty || result == null){ return; }
+		if(result == string.Empty || result == null){ keyDown = string.Empty; return; }
 		JsonData json = JsonMapper.ToObject(result);
 		if ((IDictionary)json == null) {
 			return;	

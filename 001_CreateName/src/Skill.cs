@@ -472,6 +472,7 @@ public class Skill : MonoBehaviour
 						UICamera.currentScheme = UICamera.ControlScheme.Controller;
 						UICamera.selectedObject = noMoney.transform.Find("GoShopping").gameObject;
 					}
+					keyDown = string.Empty;
 					return;
 				case "-6":
 					message = "前置技能等级不足";

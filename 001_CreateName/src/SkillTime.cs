@@ -49,7 +49,7 @@ public class SkillTime : MonoBehaviour {
         }
         else
         {
-            t = t.AddSeconds(skillTrainTime.TotalSeconds - timeSpan.TotalSeconds);
+            t = t.AddSeconds((int)(skillTrainTime.TotalSeconds - timeSpan.TotalSeconds));
         }
         while (true)
         {

@@ -42,6 +42,7 @@ public class TimerThread
 			{
                 PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.BATTLE_END, (byte)(int)GlobalConst.school, (ushort)OpCode.CALLBACK_QUESTION, null);
                 PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.PLAYER_LOG_OUT, 0, LoginProtocol.QUITGAME_CREQ, null); 
+                time.Stop();
 			}
 			uiShowSecondTime -= 1;
 		}

@@ -60,6 +60,7 @@ public class Verify : MonoBehaviour
         }
         getTime = 60f;
         isRun = false;
+        getNewButton.isEnabled = true;
         getNewLabel.text = "获取验证码";
         isGetNew = false;
     }

@@ -70,9 +70,9 @@ namespace CreateName {
         public static string CreateUserName() {
             string name = string.Empty;
             ReadAndLoadXml();
-            int firstId = Random.Range(1, GetNameCount("FirstName"));
-            int midId = Random.Range(1, GetNameCount("MidName"));
-            int familyId = Random.Range(1, GetNameCount("FamilyName"));
+            int firstId = Random.Range(1, GetNameCount("FirstName") + 1);
+            int midId = Random.Range(1, GetNameCount("MidName") + 1);
+            int familyId = Random.Range(1, GetNameCount("FamilyName") + 1);
             name = GetFirstName(firstId.ToString()) + "的 " + GetMidName(midId.ToString()) + " " + GetFamilyName(familyId.ToString());
             return name;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using System.Text.Json;
 
@@ -12,6 +13,7 @@ namespace NetFrame.auto
     public static class MessageEncoding
     {
         static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+        static readonly Assembly Protocol = typeof(GameProtocol.dto.AccountInfoDTO).Assembly;
 
         public static byte[] Encode(SocketModel model)
         {
@@ -49,7 +51,12 @@ namespace NetFrame.auto
             string json = br.ReadString();
             if (typeName != string.Empty)
             {
-                Type t = Type.GetType(typeName, true);
+                // 类型名来自网络: 只认协议库中的类型和基本类型 (int, bool, string ...)
+                Type t = Type.GetType(typeName, name => name.Name == Protocol.GetName().Name ? Protocol : typeof(string).Assembly, null, true);
+                if (t.Assembly != Protocol && !t.IsPrimitive && t != typeof(string))
+                {
+                    throw new InvalidDataException("不是协议中的消息类型: " + typeName);
+                }
                 model.message = JsonSerializer.Deserialize(json, t, options);
             }
             return model;

@@ -29,6 +29,7 @@ namespace GameProtocol.dto.fight
          winExpAddUpRate = 0.0f;          //胜利经验卡额外加成
          loseExpAddUpRate = 0.0f;         //失败经验卡额外加成
          scoreAddUpRate = 0.0f;         //胜利场次额外加成  （：外挂算法中的弄啥T(R)）
+         pairAwardGold = 0;               //配对题目的阶梯奖励。
         }
     }
 }
