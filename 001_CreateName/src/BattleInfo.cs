@@ -5,6 +5,7 @@ using System.Threading;
 using System.Collections.Generic;
 using System;
 
+using GameProtocol;
 using GameProtocol.dto.fight;
 
 public class BattleInfo : MonoBehaviour
@@ -243,13 +244,13 @@ public class BattleInfo : MonoBehaviour
 		switch(GlobalConst.playerType)
 		{
 			case PlayerType.Player:
-				PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,0,null);
+				PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,FightProtocol.ENTER_CREQ,null);
 				break;
 			case PlayerType.Boss:
-				PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,0,null);
+				PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,FightLordProtocol.ENTER_CREQ,null);
 				break;
 			case PlayerType.AI:
-				PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,0,null);
+				PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,FightRobotProtocol.ENTER_CREQ,null);
 				break;	
 		}
 		
@@ -358,13 +359,13 @@ public class BattleInfo : MonoBehaviour
 			switch(GlobalConst.playerType)
 			{
 				case PlayerType.Player:
-					PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,22,null);
+					PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,FightProtocol.NORMAL_GAMING_QUITROOM_CREQ,null);
 					break;
 				case PlayerType.Boss:
-					PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,22,null);
+					PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,FightLordProtocol.NORMAL_GAMING_QUITROOM_CREQ,null);
 					break;
 				case PlayerType.AI:
-					PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,22,null);
+					PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,FightRobotProtocol.NORMAL_GAMING_QUITROOM_CREQ,null);
 					break;
 			}
 		}
@@ -550,11 +551,11 @@ public class BattleInfo : MonoBehaviour
 					break;
 				case PlayerType.Boss:
 					//发送正确答案。(答对)
-					PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,24,true);
+					PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,FightLordProtocol.SUBMIT_ANSWER_RIGHT_CREQ,true);
 					break;
 				case PlayerType.AI:
 					//发送正确答案。(答对)
-					PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,24,true);
+					PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,FightRobotProtocol.SUBMIT_ANSWER_RIGHT_CREQ,true);
 					break;
 			}
 		}
@@ -651,21 +652,21 @@ public class BattleInfo : MonoBehaviour
 		isSended = true;
 			
 		byte sendDevice = 4;
-		int sendType = 18;
+		int sendType = FightProtocol.FORWARD_OPPONENT_INFO_CREQ;
 			
 		switch(type)
 		{
 			case PlayerType.Player:
 				sendDevice = 4;
-				sendType = 18;
+				sendType = FightProtocol.FORWARD_OPPONENT_INFO_CREQ;
 				break;
 			case PlayerType.Boss:
 				sendDevice = 6;
-				sendType = 18;
+				sendType = FightLordProtocol.FORWARD_OPPONENT_INFO_CREQ;
 				break;
 			case PlayerType.AI:
 				sendDevice = 7;
-				sendType = 18;
+				sendType = FightRobotProtocol.FORWARD_OPPONENT_INFO_CREQ;
 				break;	
 		}
 		
@@ -951,21 +952,21 @@ public class BattleInfo : MonoBehaviour
 		if(!isLastTitle)
 		{
 			byte submitType = 4;
-			int singleProtocol = 18;
+			int singleProtocol = FightProtocol.FORWARD_OPPONENT_INFO_CREQ;
 			
 			switch(type)
 			{
 			case PlayerType.Player:
 				submitType = 4;
-				singleProtocol = 2;
+				singleProtocol = FightProtocol.REQ_PROBLEM_CREQ;
 				break;
 			case PlayerType.Boss:
 				submitType = 6;
-				singleProtocol = 2;
+				singleProtocol = FightLordProtocol.REQ_PROBLEM_CREQ;
 				break;
 			case PlayerType.AI:
 				submitType = 7;
-				singleProtocol = 2;
+				singleProtocol = FightRobotProtocol.REQ_PROBLEM_CREQ;
 				break;	
 			}
 			
@@ -995,17 +996,17 @@ public class BattleInfo : MonoBehaviour
 				{
 					case PlayerType.Player:
 						PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,
-							4,dto);
+							FightProtocol.SUBMIT_RATE_CREQ,dto);
 						break;
 					case PlayerType.Boss:
 						SendAnswer(PlayerType.Boss,dto2);
 						PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,
-							7,dto);
+							FightLordProtocol.SUBMIT_RATE_CREQ,dto);
 						break;
 					case PlayerType.AI:
 						SendAnswer(PlayerType.AI,dto2);
 						PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,
-							7,dto);
+							FightRobotProtocol.SUBMIT_RATE_CREQ,dto);
 						break;	
 				}
 			}
@@ -1167,12 +1168,12 @@ public class BattleInfo : MonoBehaviour
 		if(GlobalConst.playerType == PlayerType.Player)
 		{
 			PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,
-				16,null);
+				FightProtocol.USE_UPDOWN_CREQ,null);
 		}
 		else
 		{
 			PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,
-				14,null);
+				FightRobotProtocol.USE_UPDOWN_CREQ,null);
 		}
 		
 		isUseSkill = true;
@@ -1200,12 +1201,12 @@ public class BattleInfo : MonoBehaviour
 		if(GlobalConst.playerType == PlayerType.Player)
 		{
 			PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,
-				14,null);
+				FightProtocol.USE_EGG_CREQ,null);
 		}
 		else
 		{
 			PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,
-				12,null);
+				FightRobotProtocol.USE_EGG_CREQ,null);
 		}
 		
 		isUseSkill=true;

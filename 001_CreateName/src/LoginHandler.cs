@@ -19,11 +19,11 @@ public class LoginHandler : IHandler
                 {
                     EventDispatcher.Instance().DispatchEvent("Userloging", model.message);
                 }
-                else if ((int)infoguest.login_status == -1)
+                else if (infoguest.login_status == GameProtocol.OpCode.LOGIN_CODE_SRES.ACCOUNT_NOTEXIST)
                 {
-                    PhotonConnect.GetInstance.MessageSend(0, 0, 4, CreateName.NameData.CreateUserName());
+                    PhotonConnect.GetInstance.MessageSend(0, 0, LoginProtocol.GUEST_REQUID_CREQ, CreateName.NameData.CreateUserName());
                 }
-                else if ((int)infoguest.login_status == -2)
+                else if (infoguest.login_status == GameProtocol.OpCode.LOGIN_CODE_SRES.ACCOUNT_ONLINE_ING)
                 {
                     LoginMgr._instance.Message("账号已经登录在线");
                 }

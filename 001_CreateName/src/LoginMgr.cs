@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using GameProtocol;
 
 public class LoginMgr : MonoBehaviour
 {
@@ -230,24 +231,24 @@ public class LoginMgr : MonoBehaviour
         else
         {
             Debug.Log("-------- 游客登录--------");
-            int flg = 0;
+            int flg = LoginProtocol.LOGIN_GUEST_CREQ;
             if (DbSqliteAccess.getInstance.GetOneUid() == string.Empty)
             {
-                flg = 4;
+                flg = LoginProtocol.GUEST_REQUID_CREQ;
                 GlobalConst.account.uid = CreateName.NameData.CreateUserName();
             }
             else
             {
                 if (DbSqliteAccess.getInstance.ExecuteQueryNoParas("select count(*) from Account") == 0)
                 {
-                    flg = 4;
+                    flg = LoginProtocol.GUEST_REQUID_CREQ;
                     GlobalConst.account.uid = CreateName.NameData.CreateUserName();
                 }
                 else
                 {
                     GlobalConst.account.uid = DbSqliteAccess.getInstance.GetOneUid();
                     Debug.Log("UID:" + GlobalConst.account.uid);
-                    flg = 0;
+                    flg = LoginProtocol.LOGIN_GUEST_CREQ;
                     
                 }
             }

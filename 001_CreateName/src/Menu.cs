@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using GameProtocol;
 
 public class Menu : MonoBehaviour
 {
@@ -73,7 +74,7 @@ public class Menu : MonoBehaviour
         if (!PhotonConnect.GetInstance.isConnected)
         {
             _instance.ShowMessage("连接失败，请重新登录！", true);
-            PhotonConnect.GetInstance.MessageSend(GlobalConst.MsgType.excuteFunction, GlobalConst.Function.LaterRequest, -1, null);
+            PhotonConnect.GetInstance.MessageSend(GlobalConst.MsgType.excuteFunction, GlobalConst.Function.LaterRequest, LoginProtocol.QUITGAME_CREQ, null);
             NetIO.Instance.Quit();
             StartCoroutine("ReLogin");
             enabled = false;

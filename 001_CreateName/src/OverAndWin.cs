@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using GameProtocol;
 using GameProtocol.dto;
 using GameProtocol.dto.fight;
 using System.Collections.Generic;
@@ -162,16 +163,16 @@ public class OverAndWin : MonoBehaviour {
 			SendMessageUpwards("WinAndOver",false);
 			switch(GlobalConst.playerType){
 				case PlayerType.Player:
-					PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,20,null);
-					PhotonConnect.GetInstance.MessageSend(1,0,0,null);
+					PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,FightProtocol.GAMEOVER_QUITROOM_CREQ,null);
+					PhotonConnect.GetInstance.MessageSend(1,0,UserProtocol.UNLOCK_INFO_CREQ,null);
 					break;
 				case PlayerType.Boss:
-					PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,20,null);
-					PhotonConnect.GetInstance.MessageSend(1,0,0,null);
+					PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,FightLordProtocol.GAMEOVER_QUITROOM_CREQ,null);
+					PhotonConnect.GetInstance.MessageSend(1,0,UserProtocol.UNLOCK_INFO_CREQ,null);
 					break;
 				case PlayerType.AI:
-					PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,20,null);
-					PhotonConnect.GetInstance.MessageSend(1,0,0,null);
+					PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,FightRobotProtocol.GAMEOVER_QUITROOM_CREQ,null);
+					PhotonConnect.GetInstance.MessageSend(1,0,UserProtocol.UNLOCK_INFO_CREQ,null);
 					break;
 			}
 
@@ -267,13 +268,13 @@ public class OverAndWin : MonoBehaviour {
 		if(GlobalConst.goldTotal < GlobalConst.roomScore){
 			switch(GlobalConst.playerType){
 				case PlayerType.Player:
-					PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,20,null);
+					PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,FightProtocol.GAMEOVER_QUITROOM_CREQ,null);
 					break;
 				case PlayerType.Boss:
-					PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,20,null);
+					PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,FightLordProtocol.GAMEOVER_QUITROOM_CREQ,null);
 					break;
 				case PlayerType.AI:
-					PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,20,null);
+					PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,FightRobotProtocol.GAMEOVER_QUITROOM_CREQ,null);
 					break;
 			}
 		}
@@ -444,7 +445,7 @@ public class OverAndWin : MonoBehaviour {
 					//玩家对战再次挑战
 					switch(GlobalConst.playerType){
 						case PlayerType.Player:
-							PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,6,null);
+							PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,FightProtocol.REQPK_AGAIN_CREQ,null);
 							break;
 						case PlayerType.Boss:
 							if(GlobalConst.defeatTimes >= 2){
@@ -452,10 +453,10 @@ public class OverAndWin : MonoBehaviour {
 								keyDown = string.Empty;
 								return;
 							}
-							PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,6,null);
+							PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,FightLordProtocol.REQPK_AGAIN_CREQ,null);
 							break;
 						case PlayerType.AI:
-							PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,6,null);
+							PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,FightRobotProtocol.REQPK_AGAIN_CREQ,null);
 							break;
 					}
 					Debug.Log("发送再次挑战信息");
@@ -471,7 +472,7 @@ public class OverAndWin : MonoBehaviour {
 					case PlayerType.Player:
 						BeforeMatchDTO recv = new BeforeMatchDTO();
 						recv.goldRate = GlobalConst.goldRate;
-						PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,20,null);
+						PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,FightProtocol.GAMEOVER_QUITROOM_CREQ,null);
 						if(GlobalConst.goldTotal < GlobalConst.roomScore){
 							noMoney.gameObject.SetActive(true);
 							UICamera.currentScheme = UICamera.ControlScheme.Controller;
@@ -482,11 +483,11 @@ public class OverAndWin : MonoBehaviour {
 						Menu._instance.ShowScene(Menu.UIType.Prop,Menu.UIType.PlayerBattle);
 						break;
 					case PlayerType.Boss: 
-						PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,20,null);
-						PhotonConnect.GetInstance.MessageSend(1,0,0,null);
+						PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,FightLordProtocol.GAMEOVER_QUITROOM_CREQ,null);
+						PhotonConnect.GetInstance.MessageSend(1,0,UserProtocol.UNLOCK_INFO_CREQ,null);
 						break;
 					case PlayerType.AI:
-						PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,20,null);
+						PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,FightRobotProtocol.GAMEOVER_QUITROOM_CREQ,null);
 						if(GlobalConst.goldTotal < GlobalConst.roomScore){
 							noMoney.gameObject.SetActive(true);
 							UICamera.currentScheme = UICamera.ControlScheme.Controller;
@@ -506,16 +507,16 @@ public class OverAndWin : MonoBehaviour {
 				SendMessageUpwards("WinAndOver",false);
 				switch(GlobalConst.playerType){
 					case PlayerType.Player:
-						PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,20,null);
-						PhotonConnect.GetInstance.MessageSend(1,0,0,null);
+						PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,FightProtocol.GAMEOVER_QUITROOM_CREQ,null);
+						PhotonConnect.GetInstance.MessageSend(1,0,UserProtocol.UNLOCK_INFO_CREQ,null);
 						break;
 					case PlayerType.Boss: 
-						PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,20,null);
-						PhotonConnect.GetInstance.MessageSend(1,0,0,null);
+						PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,FightLordProtocol.GAMEOVER_QUITROOM_CREQ,null);
+						PhotonConnect.GetInstance.MessageSend(1,0,UserProtocol.UNLOCK_INFO_CREQ,null);
 						break;
 					case PlayerType.AI:
-						PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,20,null);
-						PhotonConnect.GetInstance.MessageSend(1,0,0,null);
+						PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,FightRobotProtocol.GAMEOVER_QUITROOM_CREQ,null);
+						PhotonConnect.GetInstance.MessageSend(1,0,UserProtocol.UNLOCK_INFO_CREQ,null);
 						break;
 				}
 				bgAudio.loop = true;
@@ -527,7 +528,7 @@ public class OverAndWin : MonoBehaviour {
 			case "Cancel": 
 				keyDown = UIButton.current.name;
 				if(GlobalConst.playerType == PlayerType.Player){
-					PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,8,null);
+					PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,FightProtocol.CanclePKAgain_CREQ,null);
 				}
 				opponent.gameObject.SetActive(false);
 				StartCoroutine(DelaySelected());
@@ -541,13 +542,13 @@ public class OverAndWin : MonoBehaviour {
 				SendMessageUpwards("WinAndOver",false);
 				switch(GlobalConst.playerType){
 					case PlayerType.Player:
-						PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,20,null);
+						PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,FightProtocol.GAMEOVER_QUITROOM_CREQ,null);
 						break;
 					case PlayerType.Boss: 
-						PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,20,null);
+						PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,FightLordProtocol.GAMEOVER_QUITROOM_CREQ,null);
 						break;
 					case PlayerType.AI:
-						PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,20,null);
+						PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,FightRobotProtocol.GAMEOVER_QUITROOM_CREQ,null);
 						break;
 				}
 				bgAudio.loop = true;
@@ -640,13 +641,13 @@ public class OverAndWin : MonoBehaviour {
 		}
 		switch(GlobalConst.playerType){
 			case PlayerType.Player:
-				PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,20,null);
+				PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,FightProtocol.GAMEOVER_QUITROOM_CREQ,null);
 				break;
 			case PlayerType.Boss:
-				PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,20,null);
+				PhotonConnect.GetInstance.MessageSend(6,(byte)GlobalConst.school,FightLordProtocol.GAMEOVER_QUITROOM_CREQ,null);
 				break;
 			case PlayerType.AI:
-				PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,20,null);
+				PhotonConnect.GetInstance.MessageSend(7,(byte)GlobalConst.school,FightRobotProtocol.GAMEOVER_QUITROOM_CREQ,null);
 				break;
 		}
 		

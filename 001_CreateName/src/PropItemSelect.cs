@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using GameProtocol;
 using GameProtocol.dto;
 using GameProtocol.dto.charge;
 using System.Threading;
@@ -256,17 +257,17 @@ public class PropItemSelect : MonoBehaviour
                 //雙方互相同意
                 case PlayerType.Player:
                     CallOpKey = 4;
-                    OpKey = 30;
+                    OpKey = FightProtocol.PK_AGAIN_SELECT_ExpCard_TYPE;
                     break;
                 //通过挑战NPC
                 case PlayerType.Boss:
                     CallOpKey = 6;
-                    OpKey = 30;
+                    OpKey = FightLordProtocol.PK_AGAIN_SELECT_ExpCard_TYPE;
                     break;
                 //与电脑模拟挑战
                 case PlayerType.AI:
                     CallOpKey = 7;
-                    OpKey = 30;
+                    OpKey = FightRobotProtocol.PK_AGAIN_SELECT_ExpCard_TYPE;
                     break;
             }
             PhotonConnect.GetInstance.MessageSend(CallOpKey, (byte)GlobalConst.school, OpKey, propType);
@@ -281,7 +282,7 @@ public class PropItemSelect : MonoBehaviour
             dto.loseExpAddUpRate = GlobalConst.loseExpUp;
             dto.expCardType = propType;
             Debug.Log(dto.goldRate + " " + dto.scoreAddUpRate + " " + dto.winExpAddUpRate + " " + dto.loseExpAddUpRate);
-            PhotonConnect.GetInstance.MessageSend(2, (byte)GlobalConst.school, 0, dto);
+            PhotonConnect.GetInstance.MessageSend(2, (byte)GlobalConst.school, MatchProtocol.ENTER_CREQ, dto);
             Menu._instance.ShowScene(Menu.UIType.FindPlayer, Menu.UIType.Prop);
         }
     }

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
+using GameProtocol;
 
 /// <summary>
 /// 退出房间确认界面控制脚本
@@ -57,16 +58,16 @@ public class QuitRoom : MonoBehaviour
                 switch (GlobalConst.playerType)
                 {
                     case PlayerType.Player:
-                        PhotonConnect.GetInstance.MessageSend(4, (byte)GlobalConst.school, 26, null);
-                        PhotonConnect.GetInstance.MessageSend(1, 0, 0, null);
+                        PhotonConnect.GetInstance.MessageSend(4, (byte)GlobalConst.school, FightProtocol.NORMAL_GAMING_QUITROOM_OK_CREQ, null);
+                        PhotonConnect.GetInstance.MessageSend(1, 0, UserProtocol.UNLOCK_INFO_CREQ, null);
                         break;
                     case PlayerType.Boss:
-                        PhotonConnect.GetInstance.MessageSend(6, (byte)GlobalConst.school, 26, null);
-                        PhotonConnect.GetInstance.MessageSend(1, 0, 0, null);
+                        PhotonConnect.GetInstance.MessageSend(6, (byte)GlobalConst.school, FightLordProtocol.NORMAL_GAMING_QUITROOM_OK_CREQ, null);
+                        PhotonConnect.GetInstance.MessageSend(1, 0, UserProtocol.UNLOCK_INFO_CREQ, null);
                         break;
                     case PlayerType.AI:
-                        PhotonConnect.GetInstance.MessageSend(7, (byte)GlobalConst.school, 26, null);
-                        PhotonConnect.GetInstance.MessageSend(1, 0, 0, null);
+                        PhotonConnect.GetInstance.MessageSend(7, (byte)GlobalConst.school, FightRobotProtocol.NORMAL_GAMING_QUITROOM_OK_CREQ, null);
+                        PhotonConnect.GetInstance.MessageSend(1, 0, UserProtocol.UNLOCK_INFO_CREQ, null);
                         break;
                 }
 
