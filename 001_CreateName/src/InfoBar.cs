@@ -27,7 +27,7 @@ public class InfoBar : MonoBehaviour {
     {
         level.text = GlobalConst.account.level.ToString();
         exp.text = GlobalConst.exp.ToString() + "/" + GlobalConst.expTotal;
-        expValue.fillAmount = (float)GlobalConst.exp / (float)GlobalConst.expTotal;
+        expValue.fillAmount = (float)GlobalConst.exp / GlobalConst.expTotal;
 
         if (goldNum != GlobalConst.goldTotal)
         {

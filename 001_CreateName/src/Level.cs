@@ -225,7 +225,7 @@ public class Level : MonoBehaviour {
                 beforeMatchDTO.winExpAddUpRate = GlobalConst.winExpUp;
                 beforeMatchDTO.loseExpAddUpRate = GlobalConst.loseExpUp;
                 beforeMatchDTO.expCardType = GameProtocol.OpCode.BEFORE_GAME_SELECTED_PROP_TYPE.NOT_SELECT;                
-                PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.BEFORE_MATCH, (byte)(int)GlobalConst.school, (ushort)OpCode.GAME_BEFORE_MATCH, beforeMatchDTO);
+                PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.BEFORE_MATCH, (byte)GlobalConst.school, (ushort)OpCode.GAME_BEFORE_MATCH, beforeMatchDTO);
                 keyDown = string.Empty;
                 return;
             case "Cancel":
@@ -257,7 +257,7 @@ public class Level : MonoBehaviour {
         keyDown = lastSelect.name;
         if ((int)GlobalConst.school <= GlobalConst.isCanButton + 1)
         {
-            PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.GAME_CHALLENGE, (byte)(int)GlobalConst.school, (ushort)OpCode.GAME_ENTER_MATCHING, null);
+            PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.GAME_CHALLENGE, (byte)GlobalConst.school, (ushort)OpCode.GAME_ENTER_MATCHING, null);
             Menu._instance.StartLoading();                    
         }                    
         else {
@@ -288,7 +288,7 @@ public class Level : MonoBehaviour {
             GlobalConst.PropItem.goldNr -= GlobalConst.roomScore;
             if ((int)GlobalConst.school > GlobalConst.isCanButton)
             {
-                PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.GAME_CHALLENGE, (byte)(int)GlobalConst.school, (ushort)OpCode.GAME_START_BOSS, null);
+                PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.GAME_CHALLENGE, (byte)GlobalConst.school, (ushort)OpCode.GAME_START_BOSS, null);
             }
             else
             {

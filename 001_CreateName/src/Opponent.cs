@@ -23,7 +23,7 @@ public class Opponent : MonoBehaviour {
 		Music._instance.OnClick();
 		switch(UIButton.current.name){
 		case "YES":  
-			PhotonConnect.GetInstance.MessageSend((int)DataProtocalType.RESTROOM_INFO_ALL,(byte)(int)GlobalConst.school,(int)SocketCommandType.YOU_ACCEPT_PK,null);
+			PhotonConnect.GetInstance.MessageSend((int)DataProtocalType.RESTROOM_INFO_ALL,(byte)GlobalConst.school,(int)SocketCommandType.YOU_ACCEPT_PK,null);
 			Debug.Log("发送接收pk消息");
 			StartCoroutine(DelayAccept());
 			keyDown=UIButton.current.name;
@@ -32,7 +32,7 @@ public class Opponent : MonoBehaviour {
 			keyDown=UIButton.current.name;
 			SendMessageUpwards("Opponent",false);
 			SendMessageUpwards("WinAndOver",true);
-			PhotonConnect.GetInstance.MessageSend((int)DataProtocalType.RESTROOM_INFO_ALL,(byte)(int)GlobalConst.school,(int)SocketCommandType.YOU_REFUSE_PK,null);
+			PhotonConnect.GetInstance.MessageSend((int)DataProtocalType.RESTROOM_INFO_ALL,(byte)GlobalConst.school,(int)SocketCommandType.YOU_REFUSE_PK,null);
 			break;
 		}
 	}

@@ -71,7 +71,7 @@ public class PropItemSelect : MonoBehaviour
         Music.isFirstSelect = true;
         yield return new WaitForSeconds(0.3f);
         UICamera.currentScheme = UICamera.ControlScheme.Controller;
-        UICamera.selectedObject = MaxProp() as GameObject;
+        UICamera.selectedObject = MaxProp();
         yield return 0;
     }
     GameObject MaxProp()

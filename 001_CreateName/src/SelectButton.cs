@@ -52,12 +52,12 @@ public class SelectButton : MonoBehaviour {
                 int number = IndexNumber;
                  number--;
                 if(moveement == MoveEmentMy.Vertical){
-                    moveDistance = 1 /((float)(number) / verticalNum);
+                    moveDistance = 1 /(number / verticalNum);
                 }else{
-                    moveDistance = 1 / ((float)(number) / horizontalNum);
+                    moveDistance = 1 / (number / horizontalNum);
                 }
             }
-            return (float)(moveDistance);
+            return moveDistance;
         }
     }
 
@@ -409,7 +409,7 @@ public class SelectButton : MonoBehaviour {
             continue;
         }
 
-        result = ur as SelectButton;
+        result = ur;
         dist = mag;
         }
 

@@ -184,7 +184,7 @@ public class ShoppingGold : MonoBehaviour {
 		Debug.Log (result);
 		if(result == string.Empty || result == null){ keyDown = string.Empty; return; }
 		JsonData json = JsonMapper.ToObject(result);
-		if ((IDictionary)json == null) {
+		if (json == null) {
 			return;	
 		}
 		if(((IDictionary)json).Contains("success")){

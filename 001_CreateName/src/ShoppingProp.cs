@@ -111,7 +111,7 @@ public class ShoppingProp : MonoBehaviour {
 		Debug.Log (result);
 		if(result == string.Empty || result == null){ return; }
 		JsonData json = JsonMapper.ToObject(result);
-		if ((IDictionary)json == null) {
+		if (json == null) {
 			return;	
 		}
 		if(((IDictionary)json).Contains("success")){

@@ -40,7 +40,7 @@ public class TimerThread
         { 
             if (backTime - uiShowSecondTime > GlobalConst.AllTime - 1)
 			{
-                PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.BATTLE_END, (byte)(int)GlobalConst.school, (ushort)OpCode.CALLBACK_QUESTION, null);
+                PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.BATTLE_END, (byte)GlobalConst.school, (ushort)OpCode.CALLBACK_QUESTION, null);
                 PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.PLAYER_LOG_OUT, 0, LoginProtocol.QUITGAME_CREQ, null); 
                 time.Stop();
 			}
@@ -108,13 +108,13 @@ public class TimerThread
                 case PlayerType.Player:
                     //skip this level
                     //send player exit room
-                    PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.BATTLE_END, (byte)(int)GlobalConst.school, (ushort)OpCode.CALLBACK_QUESTION, null);
+                    PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.BATTLE_END, (byte)GlobalConst.school, (ushort)OpCode.CALLBACK_QUESTION, null);
                     break;
                 case PlayerType.Boss:
-                    PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.BOSS_BATTLE_END, (byte)(int)GlobalConst.school, (ushort)OpCode.CALLBACK_QUESTION, null);
+                    PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.BOSS_BATTLE_END, (byte)GlobalConst.school, (ushort)OpCode.CALLBACK_QUESTION, null);
                     break;
                 case PlayerType.AI:
-                    PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.AI_BATTLE_END, (byte)(int)GlobalConst.school, (ushort)OpCode.CALLBACK_QUESTION, null);
+                    PhotonConnect.GetInstance.MessageSend((byte)ClientSendType.AI_BATTLE_END, (byte)GlobalConst.school, (ushort)OpCode.CALLBACK_QUESTION, null);
                     break;
             }
             skillCardTime.Stop();
