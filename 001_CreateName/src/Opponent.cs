@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 public class Opponent : MonoBehaviour {
 	private UISprite bg;
-	private static Dictionary<string, int> fz;
 	private string keyDown=string.Empty;
 
 	void OnEnable(){

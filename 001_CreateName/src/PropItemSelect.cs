@@ -21,7 +21,6 @@ public class PropItemSelect : MonoBehaviour
     private TimerThread skillTimerThread = new TimerThread();
     private System.Threading.Thread newThrd;
     private bool isBackground;
-    static Dictionary<string, int> gl;
     void Awake()
     {
         selectItem = transform.Find("SelectItem").GetComponent<UISprite>();

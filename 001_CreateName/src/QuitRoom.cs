@@ -13,7 +13,6 @@ public class QuitRoom : MonoBehaviour
     /// 背景Sprite
     /// </summary>
     private UISprite bg;
-    private static Dictionary<string, int> gb;
     public static int mScore = 0;
 
     /// <summary>

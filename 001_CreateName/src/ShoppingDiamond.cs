@@ -134,8 +134,6 @@ public class ShoppingDiamond : MonoBehaviour
     {
         keyDown = string.Empty;
     }
-    static Dictionary<string, int> gm;
-    static Dictionary<string, int> gn;
     private void onlyBuyZsClick(string title, string amount, string callbackUrl)
     {
         print("-------buyClick----------");

@@ -20,8 +20,6 @@ public class ShoppingGold : MonoBehaviour {
 	
 	private Dictionary<string, string> info = new Dictionary<string, string>(); // 请求数据
 	private string keyDown = string.Empty; // 客户端小键盘防止重复提交
-
-	private static Dictionary<string, int> gp;
 	
 	void Awake(){
 		info.Add("action", "0");

@@ -11,8 +11,6 @@ public class ShoppingProp : MonoBehaviour {
 	private Dictionary<string, string> info = new Dictionary<string, string>(); // 请求数据
 	private string keyDown = string.Empty; // 客户端小键盘防止重复提交
 	
-	private static Dictionary<string, int> gq;
-	
 	void Awake(){
 		info.Add("action", "1");
 		info.Add("uid",    GlobalConst.account.uid);
