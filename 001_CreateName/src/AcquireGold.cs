@@ -14,7 +14,6 @@ public class AcquireGold : MonoBehaviour
     private DateTime enTime = new DateTime(0);
     private DateTime dsTime = new DateTime(0);
     private static TimeSpan totalTime = new TimeSpan(0);
-    private float tmp;
     private float investVal;    //投资年化比
     private float treasureVal;  //最大投资收益值
 
@@ -35,7 +34,6 @@ public class AcquireGold : MonoBehaviour
         span = new TimeSpan(0);
         timer = new DateTime(0);
         totalTime = new TimeSpan(0);
-        tmp = 0;
         investVal = 0f;
         treasureVal = 0f;
     }
@@ -48,7 +46,6 @@ public class AcquireGold : MonoBehaviour
         span = new TimeSpan(0);
         timer = new DateTime(0);
         totalTime = new TimeSpan(0);
-        tmp = 0;
         investVal = 0f;
         treasureVal = 0f;
         Dictionary<string, string> map = new Dictionary<string, string>();

@@ -1,29 +1,29 @@
 using UnityEngine;
 
 public class Detection {
-    public static string PasswordDetction(string name, string nameto)
+    public static string PasswordDetction(string password, string again)
     {
-        if (name == null || name == string.Empty)
+        if (password == null || password == string.Empty)
         {
             return "密码不能为空";
         }
-        if (name.Length < 6)
+        if (password.Length < 6)
         {
             return "密码不能小于6位";
         }
-        if (nameto != name)
+        if (again != password)
         {
             return "两次输入的密码不相符";
         }
         return null;
     }
-    public static string PasswordDetction(string name)
+    public static string PasswordDetction(string password)
     {
-        if (name == null || name == string.Empty)
+        if (password == null || password == string.Empty)
         {
             return "密码不能为空";
         }
-        if (name.Length < 6)
+        if (password.Length < 6)
         {
             return "密码不能小于6位";
         }
@@ -32,11 +32,10 @@ public class Detection {
     /// <summary>
     /// 手机检测
     /// </summary>
-    /// <param name="name"></param>
+    /// <param name="v_PhoneNumber"></param>
     /// <returns></returns>
-    public static string CellphoneDetction(string name) {
-        string v_PhoneNumber = name;
-        if (string.IsNullOrEmpty(name)) {
+    public static string CellphoneDetction(string v_PhoneNumber) {
+        if (string.IsNullOrEmpty(v_PhoneNumber)) {
             return "手机号不能为空";
         }
         if (v_PhoneNumber.Length < 2) {
@@ -60,14 +59,14 @@ public class Detection {
     /// <summary>
     /// 验证码检测
     /// </summary>
-    /// <param name="name"></param>
+    /// <param name="code"></param>
     /// <returns></returns>
-    public static string VerifyDetction(string name) {
-        if (name == null)
+    public static string VerifyDetction(string code) {
+        if (code == null)
         {
             return "验证码不能为空";
         }
-        if (name.Length < 6)
+        if (code.Length < 6)
         {
             return "验证码错误请重新输入";
         }

@@ -68,8 +68,7 @@ public class FightHandler : IHandler
                 break;
 
             case FightProtocol.OPPONENT_INFO_SRES:
-                PlayerInfoDTO pifdto = model.message as PlayerInfoDTO;
-                GlobalConst.buttlePlayerinfo = pifdto;
+                GlobalConst.buttlePlayerinfo = model.message as PlayerInfoDTO;
                 break;
 
             //对战中 对方退出了

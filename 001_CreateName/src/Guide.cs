@@ -614,8 +614,7 @@ public class Guide : MonoBehaviour
         JsonData[] jsonArr = JsonMapper.ToObject<JsonData[]>(txt.text);
         if (jsonArr != null)
         {
-            string v = jsonArr[step - 1][step.ToString()].ToString();
-            return v;
+            return jsonArr[step - 1][step.ToString()].ToString();
         }
         else
         {

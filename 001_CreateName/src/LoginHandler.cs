@@ -8,8 +8,7 @@ public class LoginHandler : IHandler
 {
     public void MessageReceive(SocketModel model)
     {
-        int commonde = model.command;
-        switch (commonde)
+        switch (model.command)
         {
             //游客登录
             case LoginProtocol.LOGIN_GUEST_SRES ://签到 接受消息
