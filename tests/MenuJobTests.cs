@@ -428,7 +428,7 @@ public class MenuJobTests
         UISlider slider = new GameObject("Slider").AddComponent<UISlider>();
         SelectButton Wide(string name, float x, bool selected = false) => Attach<SelectButton>(row, name, x, 0, b =>
         {
-            b.moveement = SelectButton.MoveEmentMy.Horizontal;
+            b.moveement = SelectButton.Movement.Horizontal;
             b.isHaveSlider = true;
             b.isSelect = selected;
             b.slider = slider;

@@ -125,9 +125,9 @@ public class AcquireGold : MonoBehaviour
 
     IEnumerator UpdateTime()
     {
-        int sss = timer.Hour * 3600 + timer.Minute * 60 + timer.Second;
+        int secondsLeft = timer.Hour * 3600 + timer.Minute * 60 + timer.Second;
 
-        while (sss >= 0)
+        while (secondsLeft >= 0)
         {
             time.text = timer.ToString("HH:mm:ss");
             double golds = treasureVal*(1 - (timer - new DateTime()).TotalSeconds/(60*(1 - investVal))/30);
@@ -142,7 +142,7 @@ public class AcquireGold : MonoBehaviour
             {
                 timer = new DateTime(0);
             }
-            sss--;
+            secondsLeft--;
         }
     }
 

@@ -106,7 +106,7 @@ public class BattleHeadInfo : MonoBehaviour
     }
 
     private TweenAlpha showProg;
-    public TweenAlpha ShowProg1
+    public TweenAlpha ProgressBar
     {
         get
         {
@@ -168,12 +168,12 @@ public class BattleHeadInfo : MonoBehaviour
     {
         if (show)
         {
-            ShowProg1.gameObject.SetActive(true);
-            ShowProg1.PlayForward();
+            ProgressBar.gameObject.SetActive(true);
+            ProgressBar.PlayForward();
         }
         else
         {
-            ShowProg1.PlayReverse();
+            ProgressBar.PlayReverse();
             Invoke("Close", 0.3f);
         }
     }

@@ -9,10 +9,10 @@ public class Bound : MonoBehaviour {
     private UILabel label;          //标题
 
     public bool boundAndGet;        //绑定与找回(默认是手机绑定)
-    private string passname;
-    public string pass {
-        get { return passname; }
-        set { passname = value; }
+    private string phoneNumber;
+    public string phone {
+        get { return phoneNumber; }
+        set { phoneNumber = value; }
     }
 
     private GameObject keybd;
@@ -26,20 +26,20 @@ public class Bound : MonoBehaviour {
     private void OnEnable() {
         keybd.SetActive(false);
         StartCoroutine(DelaySelected());
-        string cellphoneNumber = Detection.CellphoneDetction(pass);
+        string error = Detection.CellphoneDetction(phone);
         if (boundAndGet == true) {
             label.text = "绑定手机号";
         }
         else {
             label.text = "找回密码";
-            if (cellphoneNumber == null) {
-                cellphone.text = pass;
+            if (error == null) {
+                cellphone.text = phone;
             }
         }
     }
 
     private void OnDisable() {
-        pass = null;
+        phone = null;
     }
 
     /// <summary>
@@ -76,15 +76,15 @@ public class Bound : MonoBehaviour {
         {
             case "SendButton":
                 //如果验证成功
-                string messageNumber = Detection.CellphoneDetction(cellphone.text);
-                if (messageNumber != null)
+                string error = Detection.CellphoneDetction(cellphone.text);
+                if (error != null)
                 {
                     if (Application.loadedLevelName == "Login")
                     {
-                        LoginMgr._instance.Message(messageNumber);
+                        LoginMgr._instance.Message(error);
                     }
                     else {
-                        Menu._instance.ShowMessage(messageNumber);
+                        Menu._instance.ShowMessage(error);
                     }
                     return;
                 }
@@ -98,8 +98,8 @@ public class Bound : MonoBehaviour {
         }
     }
 
-    private void BoundMess(string id, bool boudAndGet) {
-        GlobalConst.account.phoneNr = id;
+    private void BoundMess(string phone, bool boudAndGet) {
+        GlobalConst.account.phoneNr = phone;
         if (boudAndGet == true) {
             //如果是绑定手机
             Dictionary<string, string> dic = new Dictionary<string, string>();

@@ -79,16 +79,16 @@ public class EnterUser : MonoBehaviour {
             { 
                 case "EnterButton":
                     //如果检测成功
-                    string Cellphone = Detection.CellphoneDetction(cellphone.text);
-                    if(Cellphone != null){
-                        LoginMgr._instance.Message(Cellphone);
+                    string cellphoneError = Detection.CellphoneDetction(cellphone.text);
+                    if(cellphoneError != null){
+                        LoginMgr._instance.Message(cellphoneError);
                         return;
                     }
 
-                    string passWord = Detection.PasswordDetction(password.transform.Find("pwd").GetComponent<UILabel>().text);
-                    if (passWord != null)
+                    string passwordError = Detection.PasswordDetction(password.transform.Find("pwd").GetComponent<UILabel>().text);
+                    if (passwordError != null)
                    {
-                        LoginMgr._instance.Message(passWord);
+                        LoginMgr._instance.Message(passwordError);
                         return;
                    }
                     //账户登录
@@ -127,7 +127,7 @@ public class EnterUser : MonoBehaviour {
                     break;
                 case "ForgetButton":
                     LoginMgr._instance.bound.GetComponent<Bound>().boundAndGet = false;
-                    LoginMgr._instance.bound.GetComponent<Bound>().pass = cellphone.text;
+                    LoginMgr._instance.bound.GetComponent<Bound>().phone = cellphone.text;
                     LoginMgr._instance.ShowLayer(LoginMgr.UIType.Bound, LoginMgr.UIType.Enter);
                     break;
                 case "CellphoneInput":

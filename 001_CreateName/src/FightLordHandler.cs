@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// FightLord process handler
-/// 斗地主对战流程处理者
+/// 关主对战流程处理者
 /// </summary>
 public class FightLordHandler : IHandler
 {

@@ -27,11 +27,11 @@ public class GetPassword : MonoBehaviour {
     }
     private void OnSendrClick()
     {
-        string phoneNumber = Detection.CellphoneDetction(cellphone.value);        
-        if (phoneNumber != null)
+        string error = Detection.CellphoneDetction(cellphone.value);        
+        if (error != null)
         {
             //检测手机号输入是否有误
-            SendMessageUpwards("Message", phoneNumber);
+            SendMessageUpwards("Message", error);
             return;
         }
 

@@ -231,28 +231,28 @@ public class LoginMgr : MonoBehaviour
         else
         {
             Debug.Log("-------- 游客登录--------");
-            int flg = LoginProtocol.LOGIN_GUEST_CREQ;
+            int command = LoginProtocol.LOGIN_GUEST_CREQ;
             if (DbSqliteAccess.getInstance.GetOneUid() == string.Empty)
             {
-                flg = LoginProtocol.GUEST_REQUID_CREQ;
+                command = LoginProtocol.GUEST_REQUID_CREQ;
                 GlobalConst.account.uid = CreateName.NameData.CreateUserName();
             }
             else
             {
                 if (DbSqliteAccess.getInstance.ExecuteQueryNoParas("select count(*) from Account") == 0)
                 {
-                    flg = LoginProtocol.GUEST_REQUID_CREQ;
+                    command = LoginProtocol.GUEST_REQUID_CREQ;
                     GlobalConst.account.uid = CreateName.NameData.CreateUserName();
                 }
                 else
                 {
                     GlobalConst.account.uid = DbSqliteAccess.getInstance.GetOneUid();
                     Debug.Log("UID:" + GlobalConst.account.uid);
-                    flg = LoginProtocol.LOGIN_GUEST_CREQ;
+                    command = LoginProtocol.LOGIN_GUEST_CREQ;
                     
                 }
             }
-            PhotonConnect.GetInstance.MessageSend(0, 0, flg, GlobalConst.account.uid);
+            PhotonConnect.GetInstance.MessageSend(0, 0, command, GlobalConst.account.uid);
         }
     }
 

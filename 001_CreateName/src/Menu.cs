@@ -84,12 +84,12 @@ public class Menu : MonoBehaviour
     #region Show
     public void ShowScene(UIType show, UIType conceal)
     {
-        StartCoroutine(isShow(CloseGame(show), CloseGame(conceal)));
+        StartCoroutine(Show(GetLayer(show), GetLayer(conceal)));
     }
 
     public void ShowLayer(TweenAlpha layer, bool show)
     {
-        StartCoroutine(isShow(layer, show));
+        StartCoroutine(Show(layer, show));
     }
     
     //动态添加界面
@@ -111,7 +111,7 @@ public class Menu : MonoBehaviour
     {
         message.Show(name, isShow);
     }
-    TweenAlpha CloseGame(UIType show)
+    TweenAlpha GetLayer(UIType show)
     {
         TweenAlpha td = null;
         switch (show)
@@ -155,7 +155,7 @@ public class Menu : MonoBehaviour
         }
         return td;
     }
-    IEnumerator isShow(TweenAlpha showSceen, TweenAlpha conceal)
+    IEnumerator Show(TweenAlpha showSceen, TweenAlpha conceal)
     {
         yield return new WaitForSeconds(Time.deltaTime);
         showSceen.gameObject.SetActive(true);
@@ -166,7 +166,7 @@ public class Menu : MonoBehaviour
         yield return 0;
     }
 
-    IEnumerator isShow(TweenAlpha showSceen, bool show)
+    IEnumerator Show(TweenAlpha showSceen, bool show)
     {
         if (show)
         {

@@ -2,11 +2,11 @@ using UnityEngine;
 using System.Collections.Generic;
 
 public class SelectButton : MonoBehaviour {
- public enum MoveEmentMy{
+ public enum Movement{
 		Horizontal,
 		Vertical
 	}
-    public MoveEmentMy moveement = MoveEmentMy.Vertical;
+    public Movement moveement = Movement.Vertical;
     /// <summary>
     /// counting one line of item numbers
     /// 数1行的项数
@@ -51,7 +51,7 @@ public class SelectButton : MonoBehaviour {
             if (moveDistance ==0) {
                 int number = IndexNumber;
                  number--;
-                if(moveement == MoveEmentMy.Vertical){
+                if(moveement == Movement.Vertical){
                     moveDistance = 1 /(number / verticalNum);
                 }else{
                     moveDistance = 1 / (number / horizontalNum);
@@ -110,7 +110,7 @@ public class SelectButton : MonoBehaviour {
             }else {
                 view = transform.parent.GetComponent<UIPanel>().GetViewSize();
             }
-            if (moveement == MoveEmentMy.Vertical) {
+            if (moveement == Movement.Vertical) {
                 isMoveNumber = (int)(view.y / GetComponent<UISprite>().localSize.y);
             } else {
                 isMoveNumber = (int)(view.x / GetComponent<UISprite>().localSize.x);
@@ -131,7 +131,7 @@ public class SelectButton : MonoBehaviour {
                     return;
                 }
 
-                if (moveement == MoveEmentMy.Vertical) {
+                if (moveement == Movement.Vertical) {
                     scrollView.movement = UIScrollView.Movement.Vertical;
                 } else {
                     scrollView.movement = UIScrollView.Movement.Horizontal;
@@ -171,13 +171,13 @@ public class SelectButton : MonoBehaviour {
         }
     }
     private float vertical;
-    private float horozental;
+    private float horizontalAxis;
     void KeyDown() {
-        horozental = Input.GetAxis("Horizontal");
+        horizontalAxis = Input.GetAxis("Horizontal");
         vertical = Input.GetAxis("Vertical");
-        if (Input.GetKeyDown(KeyCode.LeftArrow) || horozental <-0.2f) {
+        if (Input.GetKeyDown(KeyCode.LeftArrow) || horizontalAxis <-0.2f) {
             LeftOnClick();
-        } else if (Input.GetKeyDown(KeyCode.RightArrow) || horozental > 0.2f) {
+        } else if (Input.GetKeyDown(KeyCode.RightArrow) || horizontalAxis > 0.2f) {
             RightOnClick();
         } else if (Input.GetKeyDown(KeyCode.UpArrow) || vertical >0.2f) {
             UpOnClick();
@@ -193,17 +193,17 @@ public class SelectButton : MonoBehaviour {
         if (notDirection.Left && nextbutton.leftButton == null) {
             return;
         }
-        SelectButton fiest = null;
+        SelectButton nearest = null;
         if (nextbutton.leftButton == null) {
-            fiest = Get(Vector3.left, true, transform);
+            nearest = Get(Vector3.left, true, transform);
         }
-        if (moveement == MoveEmentMy.Vertical) {
+        if (moveement == Movement.Vertical) {
             if (!OnClickSelect(nextbutton.leftButton)) {
-                OnClickSelect(fiest);
+                OnClickSelect(nearest);
             }
         }else {
             if (!IsMoveToUp(nextbutton.leftButton)) {
-                IsMoveToUp(fiest);
+                IsMoveToUp(nearest);
             }
         }
     }
@@ -212,17 +212,17 @@ public class SelectButton : MonoBehaviour {
         if (notDirection.Right && nextbutton.rightButton == null) {
             return;
         }
-        SelectButton fiest = null;
+        SelectButton nearest = null;
         if (nextbutton.rightButton == null) {
-            fiest = Get(Vector3.right, true, transform);
+            nearest = Get(Vector3.right, true, transform);
         }
-        if (moveement == MoveEmentMy.Vertical) {
+        if (moveement == Movement.Vertical) {
             if (!OnClickSelect(nextbutton.rightButton)) {
-                OnClickSelect(fiest);
+                OnClickSelect(nearest);
             }
         } else {
             if (!IsMoveToDown(nextbutton.rightButton)) {
-                IsMoveToDown(fiest);
+                IsMoveToDown(nearest);
             }
         }
     }
@@ -231,17 +231,17 @@ public class SelectButton : MonoBehaviour {
         if (notDirection.UP && nextbutton.upButton == null) {
             return;
         }
-        SelectButton fiest = null;
+        SelectButton nearest = null;
         if (nextbutton.upButton == null) {
-            fiest = Get(Vector3.up, false, transform);
+            nearest = Get(Vector3.up, false, transform);
         }
-        if (moveement == MoveEmentMy.Vertical) {
+        if (moveement == Movement.Vertical) {
             if (!IsMoveToUp(nextbutton.upButton)) {
-                IsMoveToUp(fiest);
+                IsMoveToUp(nearest);
             }
         }else {
             if (!OnClickSelect(nextbutton.upButton)) {
-                OnClickSelect(fiest);
+                OnClickSelect(nearest);
             }
         }
 
@@ -251,17 +251,17 @@ public class SelectButton : MonoBehaviour {
         if (notDirection.Down && nextbutton.downButton == null) {
             return;
         }
-        SelectButton fiest = null;
+        SelectButton nearest = null;
         if (nextbutton.downButton == null) {
-            fiest = Get(Vector3.down, false, transform);
+            nearest = Get(Vector3.down, false, transform);
         }
-        if (moveement == MoveEmentMy.Vertical) {
+        if (moveement == Movement.Vertical) {
             if (!IsMoveToDown(nextbutton.downButton)) {
-                IsMoveToDown(fiest);
+                IsMoveToDown(nearest);
             }
         }else {
             if (!OnClickSelect(nextbutton.downButton)) {
-                OnClickSelect(fiest);
+                OnClickSelect(nearest);
             }
         }
     }
@@ -424,7 +424,7 @@ public class SelectButton : MonoBehaviour {
     void FindGameObject() {
         List<SelectButton> selectButton  = new List<SelectButton>();
         bool isDown;
-        if (moveement == MoveEmentMy.Vertical) {
+        if (moveement == Movement.Vertical) {
             isDown = true;
         } else {
             isDown = false;

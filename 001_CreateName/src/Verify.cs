@@ -149,32 +149,32 @@ public class Verify : MonoBehaviour
         {
             return;
         }
-        // 手机号检测
-        string str = Detection.VerifyDetction(cellphone.text);
+        // 验证码检测
+        string codeError = Detection.VerifyDetction(cellphone.text);
 
-        if (str != null)
+        if (codeError != null)
         {
             if (boundAndGet == true)
             {
-                Menu._instance.ShowMessage(str);
+                Menu._instance.ShowMessage(codeError);
             }
             else
             {
-                LoginMgr._instance.Message(str);
+                LoginMgr._instance.Message(codeError);
             }
             return;
         }
 
-        string pass = Detection.PasswordDetction(password.text, arePassword.text);
-        if (pass != null)
+        string passwordError = Detection.PasswordDetction(password.text, arePassword.text);
+        if (passwordError != null)
         {
             if (boundAndGet == true)
             {
-                Menu._instance.ShowMessage(pass);
+                Menu._instance.ShowMessage(passwordError);
             }
             else
             {
-                LoginMgr._instance.Message(pass);
+                LoginMgr._instance.Message(passwordError);
             }
             return;
         }
