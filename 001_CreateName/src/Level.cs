@@ -535,7 +535,6 @@ public class Level : MonoBehaviour {
 
     void StartAction(EventBase eb)
     {
-        string name = eb.eventValue as string;
         GlobalConst.playerType = PlayerType.Boss;
         if (GlobalConst.defeatTimes >= 2)
         {

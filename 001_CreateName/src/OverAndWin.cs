@@ -470,8 +470,6 @@ public class OverAndWin : MonoBehaviour {
 				GlobalConst.isPKAgain = false;
 				switch(GlobalConst.playerType){
 					case PlayerType.Player:
-						BeforeMatchDTO recv = new BeforeMatchDTO();
-						recv.goldRate = GlobalConst.goldRate;
 						PhotonConnect.GetInstance.MessageSend(4,(byte)GlobalConst.school,FightProtocol.GAMEOVER_QUITROOM_CREQ,null);
 						if(GlobalConst.goldTotal < GlobalConst.roomScore){
 							noMoney.gameObject.SetActive(true);

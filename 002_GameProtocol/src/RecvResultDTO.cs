@@ -5,17 +5,17 @@ using GameProtocol.OpCode;
 [Serializable]
 public class RecvResultDTO
 {
-    /** 奖励食油的数目(解锁学校) */
+    /** 奖励钻石的数目(解锁学校) */
     public int awardDiamond4UnlockSchool;
-    /** 奖励食油的数目升级) */
+    /** 奖励钻石的数目(升级) */
     public int awardDiamond4LvUp;
     /** 是否解锁学校 */
     public bool unlockSchoolFlg;
-    /** 食油的数目 */
+    /** 钻石的数目 */
     public int totalDiamondNumber;
     /** 金币的数目 */
     public int goldNumberRound;
-    /** 金币的数目基酶 */
+    /** 金币的数目基础 */
     public int goldNumberBasic;
     /** 金币的数目技能 */
     public int goldNumber4Skill;
@@ -45,7 +45,7 @@ public class RecvResultDTO
     public string totalGoldAchievment_name;
     /** 游戏结局对应的单局金币成就 */
     public string sglGoldAchievment_name;
-    /** 称谓对应的奖励食油 */
+    /** 称谓对应的奖励金币 */
     public int mainAchievment_AwardGold;
     /** 游戏结局对应的总金币成就奖励 */
     public int totalGoldAchievment_AwardGold;
