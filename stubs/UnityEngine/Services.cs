@@ -166,7 +166,7 @@ namespace UnityEngine
         public override string ToString() => text;
     }
 
-    /// <summary>从 001_CreateName/Resources (复制到程序目录的 Resources) 读文本资源</summary>
+    /// <summary>从 CreateName/Resources (复制到程序目录的 Resources) 读文本资源</summary>
     public static class Resources
     {
         public static Object Load(string path) => Load(path, typeof(TextAsset));
